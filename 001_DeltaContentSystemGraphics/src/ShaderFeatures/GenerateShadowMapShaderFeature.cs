@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using System.Linq;
+using Delta.Utilities.Helpers;
+using System.IO;
+
+namespace Delta.ContentSystem.Graphics.ShaderFeatures
+{
+    /// <summary>
+    /// <para>Summary      : Provides an shader feature for using shadow map generation.</para>
+    /// </summary>
+    public class GenerateShadowMapShaderFeature : IShaderFeature, ISaveBinary
+    {
+        /// <summary> Gets the type of the shader feature.</summary>
+        public ShaderFeatureFlags ShaderFeature
+        {
+            get { return ShaderFeatureFlags.GenerateShadowMap; }
+        }
+
+        /// <summary> Gets the required/depended shader feature(s).</summary>
+        public ShaderFeatureFlags RequiredShaderFeatures
+        {
+            // Requires NoTexturing rather than Basic.
+            get { return ShaderFeatureFlags.NoTexturing; }
+        }
+
+        /// <summary> Gets the parameters for this feature.</summary>
+        public Dictionary<string, object> Parameters
+        {
+            get
+            {
+                // No parameters are contributed to the shader cache.
+                return new Dictionary<string, object>();
+            }
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="GenerateShadowMapShaderFeature"/> class.
+        /// </summary>
+        public GenerateShadowMapShaderFeature()
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="GenerateShadowMapShaderFeature"/> class.
+        /// </summary>
+        /// <param name="reader">The reader.</param>
+        public GenerateShadowMapShaderFeature(BinaryReader reader)
+        {
+            this.Load(reader);
+        }
+
+        /// <summary>
+        /// Saves this feature to the specified BinaryWriter.
+        /// </summary>
+        /// <param name="writer">The writer.</param>
+        public void Save(BinaryWriter writer)
+        {
+        }
+
+        /// <summary>
+        /// Loads this feature from the specified BinaryReader.
+        /// </summary>
+        /// <param name="reader">The reader.</param>
+        public void Load(BinaryReader reader)
+        {
+        }
+    }
+}

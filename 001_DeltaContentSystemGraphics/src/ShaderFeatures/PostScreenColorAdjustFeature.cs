@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Delta.Utilities.Helpers;
+
+namespace Delta.ContentSystem.Graphics.ShaderFeatures
+{
+    /// <summary>
+    /// <para>Summary      : Provides an shader feature for PostScreenColorAdjustFeature.</para>
+    /// </summary>
+    public class PostScreenColorAdjustFeature : IShaderFeature, ISaveBinary
+    {
+        /// <summary> Gets the type of the shader feature.</summary>
+        public ShaderFeatureFlags ShaderFeature
+        {
+            get { return ShaderFeatureFlags.PostScreenColorAdjust; }
+        }
+
+        /// <summary> Gets the required/depended shader feature(s).</summary>
+        public ShaderFeatureFlags RequiredShaderFeatures
+        {
+            get { return ShaderFeatureFlags.Basic; }
+        }
+
+        /// <summary> Gets the parameters for this feature.</summary>
+        public Dictionary<string, object> Parameters
+        {
+            get
+            {
+                // No parameters are contributed to the shader cache.
+                return new Dictionary<string, object>();
+            }
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PostScreenColorAdjustFeature"/> class.
+        /// </summary>
+        public PostScreenColorAdjustFeature()
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PostScreenColorAdjustFeature"/> class.
+        /// </summary>
+        /// <param name="reader">The reader.</param>
+        public PostScreenColorAdjustFeature(BinaryReader reader)
+        {
+            this.Load(reader);
+        }
+
+        /// <summary>
+        /// Saves this feature to the specified BinaryWriter.
+        /// </summary>
+        /// <param name="writer">The writer.</param>
+        public void Save(BinaryWriter writer)
+        {
+        }
+
+        /// <summary>
+        /// Loads this feature from the specified BinaryReader.
+        /// </summary>
+        /// <param name="reader">The reader.</param>
+        public void Load(BinaryReader reader)
+        {
+        }
+    }
+}
