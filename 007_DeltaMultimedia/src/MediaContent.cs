@@ -18,7 +18,7 @@ namespace Delta.Multimedia
 		public abstract bool IsDataLoaded { get; }
 
 		/// <summary> Fires when the sound content has ended </summary>
-		public event Engine.Dynamic.RunDelegate Ended;
+		public event BralaVan.Dynamic.RunDelegate Ended;
 
 		protected float volume;
 		protected bool isLooping;

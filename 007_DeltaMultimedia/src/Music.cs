@@ -134,7 +134,7 @@ namespace Delta.Multimedia
 		/// </summary>
 		public void Play()
 		{
-			if (!Engine.Application.IsRunning || Media.IsNotPossible || !Settings.Debug.IsMusicEnabled)
+			if (!BralaVan.Application.IsRunning || Media.IsNotPossible || !Settings.Debug.IsMusicEnabled)
 				return;
 			else if (IsDataLoaded)
 			{
@@ -174,7 +174,7 @@ namespace Delta.Multimedia
 		{
 			// Returning early while paused keeps lastState unchanged, so a pause never counts as
 			// the end of playback.
-			if (!Engine.Application.IsRunning || !Settings.Debug.IsMusicEnabled || Paused)
+			if (!BralaVan.Application.IsRunning || !Settings.Debug.IsMusicEnabled || Paused)
 				return;
 			
 			// Update the native content.

@@ -148,7 +148,7 @@ namespace Delta.Multimedia
         public void Play()
 	    {
             // If it is not possible, or disabled, or we're exiting do nothing!
-            if (!Engine.Application.IsRunning || Media.IsNotPossible || !Settings.Debug.IsSoundEnabled)
+            if (!BralaVan.Application.IsRunning || Media.IsNotPossible || !Settings.Debug.IsSoundEnabled)
                 return;
         	
             // If the data is not loaded, we're not able to play the sound.

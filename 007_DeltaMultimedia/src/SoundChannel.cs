@@ -2,10 +2,10 @@ using System;
 namespace Delta.Multimedia
 {
 	using System.Collections.Generic;
-	using Engine.Dynamic.Attributes;
+	using BralaVan.Dynamic.Attributes;
 
 	/// <summary> Plays sounds </summary>
-	[Setting(Engine.Dynamic.SettingItems.NoCopyParent)]
+	[Setting(BralaVan.Dynamic.SettingItems.NoCopyParent)]
 	public abstract class SoundChannel : IDisposable
 	{
 		/// <summary> Number of concurrently playing sounds allowed </summary>

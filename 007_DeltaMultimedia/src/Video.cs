@@ -77,7 +77,7 @@ namespace Delta.Multimedia
         public void Play()
         {
             // A video that is already playing is ignored, so repeated calls never restart it.
-            if (!Engine.Application.IsRunning || Media.IsNotPossible || !Settings.Debug.IsVideoEnabled || isPlaying)
+            if (!BralaVan.Application.IsRunning || Media.IsNotPossible || !Settings.Debug.IsVideoEnabled || isPlaying)
                 return;
 
             else if (IsDataLoaded)
@@ -95,7 +95,7 @@ namespace Delta.Multimedia
         internal void Update()
         {
             // Run only, if allowed!
-            if (!Engine.Application.IsRunning || !Settings.Debug.IsVideoEnabled)
+            if (!BralaVan.Application.IsRunning || !Settings.Debug.IsVideoEnabled)
                 return;
             else
                 UpdateNative();

@@ -1,13 +1,13 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Diagnostics;
-using Obledex.Utilities.Helpers;
-using Obledex.Utilities.Testing;
+using Delta.Utilities.Helpers;
+using Delta.Utilities.Testing;
 using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 
-namespace Obledex.Utilities.Datatypes
+namespace Delta.Utilities.Datatypes
 {
     /// <summary>
     /// Explicit 8-byte layout, with X at 0 and Y at 4; DataSize and the SizeOf test depend on it.

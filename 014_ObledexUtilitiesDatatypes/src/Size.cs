@@ -1,12 +1,12 @@
 using System;
 using System.Runtime.InteropServices;
-using Obledex.Utilities.Helpers;
-using Obledex.Utilities.Testing;
+using Delta.Utilities.Helpers;
+using Delta.Utilities.Testing;
 using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 
-namespace Obledex.Utilities.Datatypes
+namespace Delta.Utilities.Datatypes
 {
     /// <summary>
     /// Explicit layout pins Width at byte 0 and Height at byte 4, so the struct is exactly 8 bytes;

@@ -1,7 +1,7 @@
 using Android.Media;
 using BralaVan;
 
-namespace Obledex.Multimedia.MonoDroid
+namespace Delta.Multimedia.MonoDroid
 {
 	/// <summary>
 	/// Represents an instance of playback for a sound.

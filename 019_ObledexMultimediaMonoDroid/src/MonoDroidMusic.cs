@@ -5,11 +5,11 @@ using Android.OS;
 using Android.Runtime;
 using Android.Util;
 
-using Obledex.Utilities.Helpers;
+using Delta.Utilities.Helpers;
 using BralaVan.Dynamic;
-using Obledex.Platforms.MonoDroid;
+using Delta.Platforms.MonoDroid;
 
-namespace Obledex.Multimedia.MonoDroid
+namespace Delta.Multimedia.MonoDroid
 {
 	/// <summary>
 	/// Represents a music file. Only one music file should be playing at a time. Music is played as a stream, which 

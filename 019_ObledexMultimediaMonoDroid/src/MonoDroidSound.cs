@@ -4,9 +4,9 @@ using Android.Media;
 using Android.OS;
 using Android.Runtime;
 using BralaVan.Dynamic;
-using Obledex.Utilities.Helpers;
+using Delta.Utilities.Helpers;
 
-namespace Obledex.Multimedia.MonoDroid
+namespace Delta.Multimedia.MonoDroid
 {
 	/// <summary>
 	/// Represents a pool of sounds.

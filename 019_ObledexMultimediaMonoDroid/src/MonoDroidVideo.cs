@@ -1,7 +1,7 @@
 using System;
-using Obledex.Utilities.Datatypes;
+using Delta.Utilities.Datatypes;
 
-namespace Obledex.Multimedia.MonoDroid
+namespace Delta.Multimedia.MonoDroid
 {
 	/// <summary>
 	/// Video placeholder on mobile, playback is not supported yet.

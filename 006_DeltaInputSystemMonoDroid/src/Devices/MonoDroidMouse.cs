@@ -101,7 +101,7 @@ namespace Delta.InputSystem.MonoDroid.Devices
 				HandleNativeFlagEvent(buttonState, MotionEventButtonState.Back);
 				HandleNativeFlagEvent(buttonState, MotionEventButtonState.Forward);
 				
-				Position = Engine.Screen.ToQuadraticSpace(new Point(e.GetX(), e.GetY()));
+				Position = BralaVan.Screen.ToQuadraticSpace(new Point(e.GetX(), e.GetY()));
 			}
 
 			return true;
@@ -127,7 +127,7 @@ namespace Delta.InputSystem.MonoDroid.Devices
 				HandleNativeFlagEvent(buttonState, MotionEventButtonState.Back);
 				HandleNativeFlagEvent(buttonState, MotionEventButtonState.Forward);
 				
-				Position = Engine.Screen.ToQuadraticSpace(new Point(e.GetX(), e.GetY()));
+				Position = BralaVan.Screen.ToQuadraticSpace(new Point(e.GetX(), e.GetY()));
 				// On Scroll
 				TotalScrollWheelData += e.GetAxisValue(Axis.Vscroll);
 			}

@@ -61,7 +61,7 @@ public abstract class BaseControl : BaseElement, IButton {
             // A first release starts the double-click window; if no second release comes within
             // clickCycleTime (0.4 s of accumulated tick time), the count and timer start over.
             if (doubleClickCounter > 0) {
-                clickTimer += Engine.Time.TickDelta;
+                clickTimer += BralaVan.Time.TickDelta;
                 if (clickTimer >= clickCycleTime) {
                     doubleClickCounter = 0;
                     clickTimer = 0.0f;

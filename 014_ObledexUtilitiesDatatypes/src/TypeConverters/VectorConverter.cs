@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace Obledex.Utilities.Datatypes.TypeConverters
+namespace Delta.Utilities.Datatypes.TypeConverters
 {
     /// <summary>
     /// The property-grid editor rebuilds a Vector from the edited child properties. The keys must

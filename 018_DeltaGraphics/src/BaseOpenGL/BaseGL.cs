@@ -18,7 +18,7 @@ namespace Delta.Graphics.BaseOpenGL
 				// The engine factory creates the binding on first access, and it is reused
 				// afterwards.
 				if(binding == null)
-					binding = Engine.Dynamic.Factory.Create<BaseOpenGLBinding>();
+					binding = BralaVan.Dynamic.Factory.Create<BaseOpenGLBinding>();
 				return binding;
 			}
 		}

@@ -318,7 +318,7 @@ namespace Delta.Rendering.Models.Animations
                                 // blendingTime is shared by all targets of the part and grows once
                                 // per target per frame, so with two targets the fade runs twice as
                                 // fast.
-                                this.activeAnimations[bodyIndex].blendingTime += Engine.Time.Delta;
+                                this.activeAnimations[bodyIndex].blendingTime += BralaVan.Time.Delta;
 
                                 //interpolate from old to new
                                 if (this.activeAnimations[bodyIndex].blendingTime < currentBlendingTarget.BlendFactor)
@@ -467,9 +467,9 @@ namespace Delta.Rendering.Models.Animations
         private void UpdateAnimation(ref AnimationData animationData, int bodyIndex)
         {
             // Dependent on framerates
-            animationData.FrameTimer += Engine.Time.Delta * (animationData.FrameRate / animationData.DefaultFrameRate);
+            animationData.FrameTimer += BralaVan.Time.Delta * (animationData.FrameRate / animationData.DefaultFrameRate);
 			// Independent of framerates
-			this.activeAnimations[bodyIndex].ElapsedTime += Engine.Time.Delta * animationData.DefaultFrameRate;
+			this.activeAnimations[bodyIndex].ElapsedTime += BralaVan.Time.Delta * animationData.DefaultFrameRate;
 			this.activeAnimations[bodyIndex].RemainingTime = this.activeAnimations[bodyIndex].TotalTime - this.activeAnimations[bodyIndex].ElapsedTime;
 
 			// Over this time an animationframe enlapses
@@ -507,7 +507,7 @@ namespace Delta.Rendering.Models.Animations
 
 					// The loop restarts the elapsed counter with only this tick, not with the
 					// leftover time.
-					this.activeAnimations[bodyIndex].ElapsedTime = Engine.Time.Delta * animationData.DefaultFrameRate;
+					this.activeAnimations[bodyIndex].ElapsedTime = BralaVan.Time.Delta * animationData.DefaultFrameRate;
 					this.activeAnimations[bodyIndex].RemainingTime = this.activeAnimations[bodyIndex].TotalTime - this.activeAnimations[bodyIndex].ElapsedTime;
 				}
 				else

@@ -1,4 +1,4 @@
-namespace Obledex.Rendering.Models {
+namespace Delta.Rendering.Models {
 	internal struct ActiveAnimationData {
 		/// <summary>
 		/// Times shared by the active clip and its blend source.

@@ -1,10 +1,10 @@
-using Obledex.ContentSystem.Graphics;
+using Delta.ContentSystem.Graphics;
 using BralaVan;
-using Obledex.Utilities.Datatypes;
-using Obledex.Utilities.Helpers;
-using Matrix = Obledex.Utilities.Datatypes.Matrix;
+using Delta.Utilities.Datatypes;
+using Delta.Utilities.Helpers;
+using Matrix = Delta.Utilities.Datatypes.Matrix;
 
-namespace Obledex.Rendering.Models {
+namespace Delta.Rendering.Models {
 	/// <summary>
 	/// Samples keyframes per bone from a frames-by-bones table, steps the active clip over render
 	/// time and lerps from the previous clip while a blend runs, then rebuilds the bone matrices.
@@ -22,7 +22,7 @@ namespace Obledex.Rendering.Models {
 
 		public AnimationBoneData[] CurrentBoneData { get; private set; }
 
-		public Animation ( Obledex.ContentSystem.Graphics.AnimationData setContentAnimationData ) {
+		public Animation ( Delta.ContentSystem.Graphics.AnimationData setContentAnimationData ) {
 			frameData = setContentAnimationData.FrameData;
 
 			if ( frameData.GetLength(0) == 0 ) {
@@ -153,7 +153,7 @@ namespace Obledex.Rendering.Models {
 							
 
 							// Add the current time to the blending time
-							activeAnimations.blendingTime += Time.RenderObledex;
+							activeAnimations.blendingTime += Time.RenderDelta;
 
 							// BlendFactor is the blend length in the same units as render time;
 							// 0.1 into a 0.4 blend gives an amount of 0.25 toward the new clip.
@@ -220,9 +220,9 @@ namespace Obledex.Rendering.Models {
 
 		private void UpdateAnimation ( ref AnimationData animationData ) {
 			//updates an active animation
-			animationData.FrameTimer += Time.RenderObledex * (animationData.FrameRate / animationData.DefaultFrameRate);
+			animationData.FrameTimer += Time.RenderDelta * (animationData.FrameRate / animationData.DefaultFrameRate);
 			// Both clips in a blend add to the one shared elapsed time.
-			activeAnimations.ElapsedTime += Time.RenderObledex*animationData.DefaultFrameRate;
+			activeAnimations.ElapsedTime += Time.RenderDelta*animationData.DefaultFrameRate;
 			activeAnimations.RemainingTime = activeAnimations.TotalTime - activeAnimations.ElapsedTime;
 
 			float frameLength = 1 / (animationData.DefaultFrameRate);
@@ -251,7 +251,7 @@ namespace Obledex.Rendering.Models {
 					animationData.FrameIndex %= animationData.FramesCount;
 					animationData.NextFrameIndex = animationData.FrameIndex + 1;
 					// After a wrap elapsed time restarts at one update's worth rather than zero.
-					activeAnimations.ElapsedTime = Time.RenderObledex*animationData.DefaultFrameRate;
+					activeAnimations.ElapsedTime = Time.RenderDelta*animationData.DefaultFrameRate;
 					activeAnimations.RemainingTime = activeAnimations.TotalTime - activeAnimations.ElapsedTime;
 				}
 				else {

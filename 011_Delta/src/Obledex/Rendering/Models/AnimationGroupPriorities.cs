@@ -1,4 +1,4 @@
-namespace Obledex.Rendering.Models {
+namespace Delta.Rendering.Models {
 	public enum AnimationGroupPriorities {
 		/// <summary>
 		/// Sits below Lowest so it orders under every active level.

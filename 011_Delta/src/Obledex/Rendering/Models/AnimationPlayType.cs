@@ -1,4 +1,4 @@
-namespace Obledex.Rendering.Models {
+namespace Delta.Rendering.Models {
 
     /// <summary>
     /// Options for how a clip is chosen or ended when played.

@@ -6,7 +6,7 @@ using System.Security;
 
 #endregion
 
-namespace Obledex.Graphics.OpenGLES20
+namespace Delta.Graphics.OpenGLES20
 {
     /// <summary>
     /// Holds one static delegate field per optional driver entry point. No member of this class

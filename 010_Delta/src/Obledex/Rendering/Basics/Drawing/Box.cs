@@ -1,6 +1,6 @@
-using Obledex.Utilities.Datatypes;
+using Delta.Utilities.Datatypes;
 
-namespace Obledex.Rendering.Basics.Drawing
+namespace Delta.Rendering.Basics.Drawing
 {
 	/// <summary>
 	/// Static helpers that draw box outlines as twelve 3D lines through the DrawManager singleton.

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System;
-using Obledex.Utilities.Datatypes;
-using Obledex.Utilities.Helpers;
+using Delta.Utilities.Datatypes;
+using Delta.Utilities.Helpers;
 
-namespace Obledex.Rendering.Basics.Drawing
+namespace Delta.Rendering.Basics.Drawing
 {
 	/// <summary>
 	/// Circle helpers; 2D variants work in screen units where the visible area spans 0 to 1.

@@ -1,10 +1,10 @@
 using System.IO;
 using System.Collections.Generic;
-using Obledex.Utilities.Datatypes;
-using Obledex.Graphics;
-using Obledex.Utilities.Helpers;
+using Delta.Utilities.Datatypes;
+using Delta.Graphics;
+using Delta.Utilities.Helpers;
 
-namespace Obledex.Rendering.Basics.Drawing
+namespace Delta.Rendering.Basics.Drawing
 {
 	/// <summary>
 	/// One coloured triangle that can be saved, loaded, cached into a mesh or blended.

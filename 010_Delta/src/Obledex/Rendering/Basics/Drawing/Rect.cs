@@ -1,6 +1,6 @@
-using Obledex.Utilities.Datatypes;
+using Delta.Utilities.Datatypes;
 
-namespace Obledex.Rendering.Basics.Drawing
+namespace Delta.Rendering.Basics.Drawing
 {
 	/// <summary>
 	/// Rectangle helpers in screen units where the visible area spans 0 to 1.
