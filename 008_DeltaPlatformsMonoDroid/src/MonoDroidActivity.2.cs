@@ -15,11 +15,12 @@ namespace Delta.Platforms.MonoDroid
 
 		/// <summary>
 		/// A second press within 2000 ms of the first finishes the activity and ends the process;
-		/// otherwise the time is stored and the hint is shown.
+		/// otherwise (and always for the first press, while lastBackButtonTime is -1) the time is
+		/// stored and the hint is shown.
 		/// </summary>
 		public static void ShowBackButtonHint(string message)
 		{
-			if (Time.Milliseconds - lastBackButtonTime < 2000)
+			if (lastBackButtonTime >= 0 && Time.Milliseconds - lastBackButtonTime < 2000)
 			{
 				Current.Finish();
 				System.Environment.Exit(0);

@@ -291,8 +291,8 @@ namespace Delta.Platforms.MonoDroid
 			// The home counter is reset on each return to the foreground.
 			numberOfHomes = 0;
 
-			// Away 30 minutes or more, the activity rebuilds everything instead of resuming;
-			// homePressTime is MinValue unless set, which always meets this test.
+			// Away 30 minutes or more since OnPause, the activity rebuilds everything instead of
+			// resuming.
 			if ((DateTime.UtcNow - homePressTime).TotalMinutes >= 30)
 			{
 				Android.Util.Log.Info("Activity", "Killing old - creating new");
@@ -349,6 +349,7 @@ namespace Delta.Platforms.MonoDroid
 			// Stored before the pause hooks run, so OnResume can restore keep-screen-on.
 			SystemInformation.StoreKeepScreenOnAndDisable();
 			numberOfHomes = 0;
+			homePressTime = DateTime.UtcNow;
 			if (OnAppPause != null)
 			{
 				OnAppPause();
@@ -364,10 +365,7 @@ namespace Delta.Platforms.MonoDroid
 				OnActivityDestroy();
 			}
 			IsActive = false;
-			// KillProcess ends the process here, so the cleanup in the try block below may never
-			// run.
 			Finish();
-			Process.KillProcess(Process.MyPid());
 
 			try
 			{
@@ -379,6 +377,8 @@ namespace Delta.Platforms.MonoDroid
 			catch (Exception)
 			{
 			}
+			// The process ends only after the cleanup above.
+			Process.KillProcess(Process.MyPid());
 		}
 
 		public override bool OnKeyLongPress(Keycode keyCode, KeyEvent e)

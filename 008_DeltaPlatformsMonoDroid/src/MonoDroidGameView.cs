@@ -149,7 +149,7 @@ namespace Delta.Platforms.MonoDroid
 					// Get a accellerated mode with those values
 					EnhancedGraphicsMode gm = new EnhancedGraphicsMode(GraphicsContextFlags.Embedded, 3, new OpenTK.Graphics.ColorFormat(8, 8, 8, 0), Settings.DepthBufferSize,
 																		  0, antiAliasingSamples, anitialiasing, new OpenTK.Graphics.ColorFormat(), depth, false);
-						((MonoDroidGraphicsContext)GraphicsContext).SupportsGraphicsMode(gm, Window);
+						Settings.UseAdvancedShaderFeatures = ((MonoDroidGraphicsContext)GraphicsContext).SupportsGraphicsMode(gm, Window);
 
 						// Store it
 						Settings.Save();

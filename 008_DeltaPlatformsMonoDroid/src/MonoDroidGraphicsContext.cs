@@ -105,7 +105,7 @@ namespace Delta.Platforms.MonoDroid
             attribList.Add( EGL10.EglNone );
 
             egl = EGLContext.EGL.JavaCast<IEGL10>();
-            display = egl.EglGetDisplay( ( (SurfaceWindow)window ).Holder );
+            display = egl.EglGetDisplay( EGL10.EglDefaultDisplay );
             EGLConfig[] configs = new EGLConfig[MaxConfigsChecked];
             int[] num_config = new int[1];
             // The display has to be initialised before EglChooseConfig or EglGetConfigAttrib can
@@ -151,7 +151,7 @@ namespace Delta.Platforms.MonoDroid
             EGLContext = egl.EglCreateContext( display, wantedConfig, EGL10.EglNoContext, attribList_ );
             contextHandle = new ContextHandle( EGLContext.Handle );
 
-            eglSurface = egl.EglCreateWindowSurface( display, wantedConfig, ( (SurfaceWindow)window ).Holder, null );
+            eglSurface = egl.EglCreateWindowSurface( display, wantedConfig, (Java.Lang.Object)( (SurfaceWindow)window ).Holder, null );
             // Leaves this context current on the constructing thread; GL calls made from any other
             // thread need MakeCurrent there first.
             egl.EglMakeCurrent( display, eglSurface, eglSurface, EGLContext );
@@ -332,7 +332,7 @@ namespace Delta.Platforms.MonoDroid
             attribList.Add( EGL10.EglNone );
 
             egl = EGLContext.EGL.JavaCast<IEGL10>();
-            display = egl.EglGetDisplay( ( (SurfaceWindow)window ).Holder );
+            display = egl.EglGetDisplay( EGL10.EglDefaultDisplay );
             EGLConfig[] configs = new EGLConfig[MaxConfigsChecked];
             int[] num_config = new int[1];
             egl.EglInitialize( display, new int[2] );
@@ -412,7 +412,7 @@ namespace Delta.Platforms.MonoDroid
         public const int OpenVGBit = 0x0002;
         public const int OpenGLES2Bit = 0x0004;
         public const int OpenGLBit = 0x0008;
-        public const int OpenGLES3Bit = 0x0010;
+        public const int OpenGLES3Bit = 0x0040;
 
         /// <summary>
         /// EGL constants used in attribute lists; the NV values belong to the coverage-sampling

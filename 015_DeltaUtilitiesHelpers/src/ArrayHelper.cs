@@ -10,18 +10,17 @@ namespace Delta.Utilities.Helpers
 	public static partial class ArrayHelper
 	{
 		/// <summary>
-		/// Copies length items starting at startIndex into a new array. Array.Copy still throws
-		/// when startIndex + length runs past the end, so the checks below only reject some bad
-		/// input early.
+		/// Copies length items starting at startIndex into a new array. A range that starts or
+		/// runs past the end throws ArgumentOutOfRangeException.
 		/// </summary>
 		public static T[] GetSubArray<T>(this T[] originalData, int startIndex, int length)
 		{
 			if (startIndex > originalData.Length)
 				throw new ArgumentOutOfRangeException("startIndex", "Must be smaller than originalData.Length="
 					+ originalData.Length);
-			if (length > startIndex + originalData.Length)
-				throw new ArgumentOutOfRangeException("length", "Must be smaller than startIndex=" + startIndex
-					+ "+originalData.Length=" + originalData.Length);
+			if (startIndex + length > originalData.Length)
+				throw new ArgumentOutOfRangeException("length", "startIndex=" + startIndex
+					+ " + length must not be greater than originalData.Length=" + originalData.Length);
 			var newData = new T[length];
 			Array.Copy(originalData, startIndex, newData, 0, length);
 			return newData;
@@ -93,6 +92,21 @@ namespace Delta.Utilities.Helpers
 					return false;
 
 			return true;
+		}
+
+		/// <summary>
+		/// True when both arrays hold the same numbers the same number of times, in any order,
+		/// e.g. {1,2,3} and {2,3,1}. Null on either side counts as unequal, as in Compare.
+		/// </summary>
+		public static bool IsEqual(int[] array1, int[] array2)
+		{
+			if (array1 == null || array2 == null || array1.Length != array2.Length)
+				return false;
+			var sorted1 = (int[])array1.Clone();
+			var sorted2 = (int[])array2.Clone();
+			Array.Sort(sorted1);
+			Array.Sort(sorted2);
+			return Compare(sorted1, sorted2);
 		}
 
 		public static Array Add(this Array array1, Array array2)
@@ -396,8 +410,7 @@ namespace Delta.Utilities.Helpers
 			int counter = 0;
 			// Terrible but only solution to count items with Mono C# :(
 			foreach (T item in collection)
-				if (item.GetType() != null)
-					counter++;
+				counter++;
 
 			return counter;
 		}

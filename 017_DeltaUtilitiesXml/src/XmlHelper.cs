@@ -41,7 +41,7 @@ namespace Delta.Utilities.Xml
         public static object Deserialize(string fileName, Type type)
         {
             XmlSerializer xmlSerializer = new XmlSerializer(type);
-            XmlReader reader = XmlReader.Create(FileHelper.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+            XmlReader reader = XmlReader.Create(FileHelper.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), new XmlReaderSettings { CloseInput = true });
             object obj = xmlSerializer.Deserialize(reader);
             reader.Close();
 

@@ -1,0 +1,90 @@
+using BralaVan.Dynamic;
+using Delta.Utilities.Datatypes;
+
+namespace BralaVan
+{
+	/// <summary>
+	/// The screen in the engine's quadratic space: the longer side of the resolution goes from 0
+	/// to 1 and the shorter side is centred in 0 to 1, so 800x480 pixels show the area from
+	/// (0, 0.2) to (1, 0.8). Also holds the matrices the cameras set for 3D rendering.
+	/// </summary>
+	public static class Screen
+	{
+		#region Variables
+		public static Matrix ViewProjection3D = Matrix.Identity;
+		public static Matrix ViewInverse = Matrix.Identity;
+		public static Matrix AdditionalProjectionMatrix = Matrix.Identity;
+		#endregion
+
+		#region Properties
+		/// <summary>
+		/// Called when a camera changed the additional projection matrix.
+		/// </summary>
+		public static RunDelegate OnAdditionalProjectionMatrixChanged { get; set; }
+
+		/// <summary>
+		/// Width divided by height, set by CalculateAspectRatio.
+		/// </summary>
+		public static float AspectRatio { get; private set; }
+
+		/// <summary>
+		/// Colour the screen is cleared with each frame.
+		/// </summary>
+		public static Color BackgroundColor { get; set; }
+
+		/// <summary>
+		/// Width of the screen in pixels.
+		/// </summary>
+		public static float ActualWidth
+		{
+			get { return Settings.Resolution.Width; }
+		}
+
+		/// <summary>
+		/// The visible part of quadratic space.
+		/// </summary>
+		public static Rectangle Area
+		{
+			get
+			{
+				Size resolution = Settings.Resolution;
+				float longSide = resolution.Width > resolution.Height ? resolution.Width : resolution.Height;
+				if (longSide <= 0)
+					return Rectangle.One;
+				float width = resolution.Width / longSide;
+				float height = resolution.Height / longSide;
+				return new Rectangle((1 - width) / 2, (1 - height) / 2, width, height);
+			}
+		}
+		#endregion
+
+		#region Methods
+		public static void CalculateAspectRatio()
+		{
+			Size resolution = Settings.Resolution;
+			AspectRatio = resolution.Height > 0 ? resolution.Width / resolution.Height : 1;
+		}
+
+		/// <summary>
+		/// Converts a position in pixels into quadratic space.
+		/// </summary>
+		public static Point ToQuadraticSpace(Point pixelPosition)
+		{
+			Size resolution = Settings.Resolution;
+			float longSide = resolution.Width > resolution.Height ? resolution.Width : resolution.Height;
+			Rectangle area = Area;
+			return new Point(area.Left + pixelPosition.X / longSide, area.Top + pixelPosition.Y / longSide);
+		}
+
+		/// <summary>
+		/// Converts a size in pixels into quadratic space.
+		/// </summary>
+		public static Size ToQuadraticSpace(Size pixelSize)
+		{
+			Size resolution = Settings.Resolution;
+			float longSide = resolution.Width > resolution.Height ? resolution.Width : resolution.Height;
+			return new Size(pixelSize.Width / longSide, pixelSize.Height / longSide);
+		}
+		#endregion
+	}
+}
