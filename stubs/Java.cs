@@ -325,15 +325,16 @@ namespace Java.Util
 		}
 
 		/// <summary>
-		/// Two-letter language code, e.g. "en"; empty for the invariant culture, as Java gives
-		/// for the root locale.
+		/// Two-letter language code, e.g. "en".
 		/// </summary>
 		public string Language
 		{
 			get
 			{
+				// The invariant culture (a C/POSIX host) reads as English, as Java's default
+				// locale does there.
 				string language = culture.TwoLetterISOLanguageName;
-				return language == "iv" ? "" : language;
+				return language == "iv" ? "en" : language;
 			}
 		}
 

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 
 namespace Delta.Utilities.Helpers
 {
@@ -22,9 +21,8 @@ namespace Delta.Utilities.Helpers
 		/// </summary>
 		public static string GetBaseDataDirectory()
 		{
-			string directory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-			Directory.CreateDirectory(directory);
-			return directory;
+			return Environment.GetFolderPath(Environment.SpecialFolder.Personal,
+				Environment.SpecialFolderOption.Create);
 		}
 	}
 }
