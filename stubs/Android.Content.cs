@@ -440,10 +440,17 @@ namespace Android.Content.Res
 	/// </summary>
 	public sealed class AssetManager : Java.Lang.Object
 	{
+		static string baseFolder;
+
 		/// <summary>
-		/// Host side: the folder that holds the assets.
+		/// Host side: the folder that holds the assets; "assets" in the current directory until
+		/// the host sets one (null goes back to that).
 		/// </summary>
-		public static string BaseFolder { get; set; } = Path.Combine(Directory.GetCurrentDirectory(), "assets");
+		public static string BaseFolder
+		{
+			get { return baseFolder ?? Path.Combine(Directory.GetCurrentDirectory(), "assets"); }
+			set { baseFolder = value; }
+		}
 
 		internal AssetManager() { }
 

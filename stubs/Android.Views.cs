@@ -772,9 +772,14 @@ namespace Android.Views
 	/// <summary>
 	/// The drawing buffer of a SurfaceView; valid from creation until it is destroyed.
 	/// </summary>
+	/// <summary>
+	/// The screen side of a surface: ShownFrame is what the surface shows since its last buffer
+	/// swap, RGBA bytes with the top row first (null before the first swap), for the host to read.
+	/// </summary>
 	public class Surface : Java.Lang.Object
 	{
 		public bool IsValid { get; internal set; }
+		public byte[] ShownFrame { get; set; }
 	}
 
 	public interface ISurfaceHolderCallback : IJavaObject

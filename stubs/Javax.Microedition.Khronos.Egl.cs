@@ -98,9 +98,22 @@ namespace Javax.Microedition.Khronos.Egl
     {
         internal readonly IntPtr NativeHandle;
 
+        /// <summary>
+        /// The Android surface a window surface shows its frames on, null for other surfaces.
+        /// </summary>
+        internal readonly Android.Views.Surface Window;
+        internal readonly int Width, Height;
+
         internal EGLSurface(IntPtr nativeHandle) : base(nativeHandle, JniHandleOwnership.DoNotTransfer)
         {
             NativeHandle = nativeHandle;
+        }
+
+        internal EGLSurface(IntPtr nativeHandle, Android.Views.Surface window, int width, int height) : this(nativeHandle)
+        {
+            Window = window;
+            Width = width;
+            Height = height;
         }
     }
 
@@ -333,7 +346,8 @@ namespace Javax.Microedition.Khronos.Egl
             attributes.Add(EGL10.EglNone);
 
             IntPtr surface = eglCreatePbufferSurface(display.NativeHandle, config.NativeHandle, attributes.ToArray());
-            return surface == IntPtr.Zero ? EGL10.EglNoSurface : new EGLSurface(surface);
+            return surface == IntPtr.Zero ? EGL10.EglNoSurface :
+                new EGLSurface(surface, holder.Surface, frame.Width(), frame.Height());
         }
 
         public bool EglMakeCurrent(EGLDisplay display, EGLSurface draw, EGLSurface read, EGLContext context)
@@ -343,10 +357,24 @@ namespace Javax.Microedition.Khronos.Egl
         }
 
         /// <summary>
-        /// No effect on a pbuffer (it is single-buffered, so what was drawn stays readable).
+        /// A pbuffer is single-buffered, so the swap itself has no effect. A window surface's frame is copied to its Android surface (top row first), which is
+        /// what the screen shows.
         /// </summary>
         public bool EglSwapBuffers(EGLDisplay display, EGLSurface surface)
         {
+            if (surface.Window != null)
+            {
+                int rowBytes = surface.Width * 4;
+                byte[] pixels = new byte[rowBytes * surface.Height];
+                OpenTK.Graphics.ES20.GL.ReadPixels(0, 0, surface.Width, surface.Height,
+                    OpenTK.Graphics.ES20.All.Rgba, OpenTK.Graphics.ES20.All.UnsignedByte, pixels);
+                byte[] frame = new byte[pixels.Length];
+                for (int row = 0; row < surface.Height; row++)
+                {
+                    Array.Copy(pixels, row * rowBytes, frame, (surface.Height - 1 - row) * rowBytes, rowBytes);
+                }
+                surface.Window.ShownFrame = frame;
+            }
             return eglSwapBuffers(display.NativeHandle, surface.NativeHandle);
         }
 
