@@ -71,9 +71,19 @@ namespace BralaVan
 				Log.Warning("Unable to create the Application, cannot start " + ProjectName);
 				return;
 			}
+			CreateEngineModules();
 			Current.initCode = initCode;
 			Current.runCode = runCode;
 			Current.StartExecutionLoop();
+		}
+
+		/// <summary>
+		/// Creates the engine's modules; each registers itself to run after the module it
+		/// depends on.
+		/// </summary>
+		private static void CreateEngineModules()
+		{
+			Factory.Create<Time>();
 		}
 
 		/// <summary>
