@@ -1,5 +1,5 @@
 // Stand-in for Android.App of Mono.Android: Activity, Application, Dialog, UiModeManager, the
-// manifest attributes and Service.
+// manifest attributes, Service, notifications and PendingIntent.
 //
 // Host side (what Android itself would do):
 // - Lifecycle: the lifecycle methods are virtual and do nothing of their own. The host drives
@@ -14,7 +14,9 @@
 //   (Application.UiThread, the host may set it). RunOnUiThread runs the action at once when called
 //   on that thread and otherwise queues it; the host runs the queued actions on its UI thread with
 //   Application.RunPendingUiActions().
-// - Dialog.ShownDialogs and Toast.ShownToasts (Android.Widget) keep what was shown.
+// - Dialog.ShownDialogs and Toast.ShownToasts (Android.Widget) keep what was shown;
+//   NotificationManager.Posted keeps every notification posted.
+// - SetContentView(layoutResID) inflates the layout resource (see Android.Content's Resources).
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -172,6 +174,11 @@ namespace Android.App
 		public virtual void SetContentView(View view)
 		{
 			window.SetContentView(view);
+		}
+
+		public virtual void SetContentView(int layoutResID)
+		{
+			window.SetContentView(Resources.Inflate(this, layoutResID));
 		}
 
 		public View FindViewById(int id)
@@ -372,6 +379,108 @@ namespace Android.App
 	public class UiModeManager : Java.Lang.Object
 	{
 		public UiMode CurrentModeType { get; set; } = UiMode.TypeNormal;
+	}
+
+	[Flags]
+	public enum NotificationFlags
+	{
+		ShowLights = 1,
+		OngoingEvent = 2,
+		Insistent = 4,
+		OnlyAlertOnce = 8,
+		AutoCancel = 16,
+		NoClear = 32,
+	}
+
+	/// <summary>
+	/// A status bar notification: its icon, ticker text, flags and the texts and intent of its
+	/// entry.
+	/// </summary>
+	public class Notification : Java.Lang.Object
+	{
+		[Obsolete("deprecated in Android")]
+		public Notification(int icon, string tickerText)
+		{
+			Icon = icon;
+			TickerText = tickerText;
+		}
+
+		public int Icon { get; private set; }
+		public string TickerText { get; private set; }
+		public NotificationFlags Flags { get; set; }
+		public string ContentTitle { get; private set; }
+		public string ContentText { get; private set; }
+		public PendingIntent ContentIntent { get; private set; }
+
+		[Obsolete("removed in Android 6")]
+		public void SetLatestEventInfo(Context context, string contentTitle, string contentText, PendingIntent contentIntent)
+		{
+			ContentTitle = contentTitle;
+			ContentText = contentText;
+			ContentIntent = contentIntent;
+		}
+	}
+
+	/// <summary>
+	/// The notification service. Posted keeps every notification posted (each replacing the one
+	/// shown with the same id), oldest first, for the host.
+	/// </summary>
+	public class NotificationManager : Java.Lang.Object
+	{
+		readonly List<Notification> posted = new List<Notification>();
+
+		public void Notify(int id, Notification notification)
+		{
+			lock (posted)
+			{
+				posted.Add(notification);
+			}
+		}
+
+		public IList<Notification> Posted
+		{
+			get
+			{
+				lock (posted)
+				{
+					return posted.ToArray();
+				}
+			}
+		}
+	}
+
+	[Flags]
+	public enum PendingIntentFlags
+	{
+		OneShot = 1073741824,
+		NoCreate = 536870912,
+		CancelCurrent = 268435456,
+		UpdateCurrent = 134217728,
+		Immutable = 67108864,
+	}
+
+	/// <summary>
+	/// An intent handed to the system to start an activity later.
+	/// </summary>
+	public class PendingIntent : Java.Lang.Object
+	{
+		PendingIntent(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
+		{
+			Context = context;
+			RequestCode = requestCode;
+			Intent = intent;
+			Flags = flags;
+		}
+
+		public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
+		{
+			return new PendingIntent(context, requestCode, intent, flags);
+		}
+
+		public Context Context { get; private set; }
+		public int RequestCode { get; private set; }
+		public Intent Intent { get; private set; }
+		public PendingIntentFlags Flags { get; private set; }
 	}
 
 	public abstract class Service : ContextWrapper

@@ -7,11 +7,21 @@
 // - Context.StartActivity/StartActivityForResult record the intents in StartedIntents (and the
 //   request code in LastRequestCode, -1 for StartActivity); nothing is launched.
 // - GetSystemService gives one manager per name for the whole process (system services):
-//   "audio", "uimode", "power", "window", "sensor", "input_method", "vibrator"; null for others.
+//   "audio", "uimode", "power", "window", "sensor", "input_method", "vibrator", "notification";
+//   null for others.
+// - StartService runs a service as Android does: one instance per service class for the whole
+//   process, made and created (OnCreate) on the first start; every start calls OnStart with the
+//   intent and the next start id. Context.GetRunningService(type) gives the instance.
+// - Resources are the files under Resources.BaseFolder (default "<program folder>/Resources", an
+//   Android project's Resources folder): values/strings.xml and layout/*.xml. Their ids are the
+//   constants of the app's Resource class, named by the [assembly: ResourceDesigner] attribute.
+//   Inflating a layout makes its elements' views (android.widget.* and android.view.* stand-ins,
+//   or the app's view registered with that Java name) and sets android:id and android:text.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Xml.Linq;
 using Android.Content.Res;
 using Android.OS;
 using Android.Runtime;
@@ -33,6 +43,8 @@ namespace Android.Content
 		static readonly AssetManager assets = new AssetManager();
 		static readonly ContentResolver contentResolver = new ContentResolver();
 		static readonly Resources resources = new Resources();
+		static readonly Dictionary<Type, Android.App.Service> runningServices = new Dictionary<Type, Android.App.Service>();
+		static int lastStartId;
 
 		readonly List<Intent> startedIntents = new List<Intent>();
 
@@ -91,6 +103,7 @@ namespace Android.Content
 				case SensorService: return new Android.Hardware.SensorManager();
 				case InputMethodService: return new Android.Views.InputMethods.InputMethodManager();
 				case VibratorService: return new Vibrator();
+				case NotificationService: return new Android.App.NotificationManager();
 				case WindowService: return (Java.Lang.Object)new Android.Views.Window(null).WindowManager;
 				default: return null;
 			}
@@ -136,6 +149,45 @@ namespace Android.Content
 		public void StartActivity(Type type)
 		{
 			StartActivity(new Intent(this, type));
+		}
+
+		/// <summary>
+		/// Starts the service the intent names (its class), making it on the first start.
+		/// </summary>
+		public virtual ComponentName StartService(Intent service)
+		{
+			Type type = service.Component.Type;
+			Android.App.Service running;
+			bool isNew = false;
+			int startId;
+			lock (runningServices)
+			{
+				if (!runningServices.TryGetValue(type, out running))
+				{
+					running = (Android.App.Service)Activator.CreateInstance(type);
+					runningServices[type] = running;
+					isNew = true;
+				}
+				startId = ++lastStartId;
+			}
+			if (isNew)
+			{
+				running.OnCreate();
+			}
+			running.OnStart(service, startId);
+			return service.Component;
+		}
+
+		/// <summary>
+		/// Host side: the running service of that class, null when none was started.
+		/// </summary>
+		public static Android.App.Service GetRunningService(Type type)
+		{
+			lock (runningServices)
+			{
+				Android.App.Service running;
+				return runningServices.TryGetValue(type, out running) ? running : null;
+			}
 		}
 	}
 
@@ -593,7 +645,143 @@ namespace Android.Content.Res
 
 	public class Resources : Java.Lang.Object
 	{
+		const string AndroidNamespace = "http://schemas.android.com/apk/res/android";
+
+		/// <summary>
+		/// Host side: the folder that holds the resources.
+		/// </summary>
+		public static string BaseFolder { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+
 		internal Resources() { }
+
+		/// <summary>
+		/// The text of the string resource with that id, from values/strings.xml.
+		/// </summary>
+		public string GetString(int id)
+		{
+			string name = ResourceName(id, "String");
+			foreach (XElement text in XDocument.Load(Path.Combine(BaseFolder, "values", "strings.xml")).Root.Elements("string"))
+			{
+				if ((string)text.Attribute("name") == name)
+				{
+					return text.Value;
+				}
+			}
+			throw new NotFoundException("String resource ID #0x" + id.ToString("x"));
+		}
+
+		/// <summary>
+		/// The views of the layout resource with that id, from layout/NAME.xml.
+		/// </summary>
+		internal Android.Views.View Inflate(Context context, int layoutId)
+		{
+			string file = Path.Combine(BaseFolder, "layout", ResourceName(layoutId, "Layout") + ".xml");
+			return Inflate(context, XDocument.Load(file).Root);
+		}
+
+		Android.Views.View Inflate(Context context, XElement element)
+		{
+			ConstructorInfo constructor = ViewType(element.Name.LocalName, context.GetType().Assembly).GetConstructor(
+				new[] { typeof(Context), typeof(Android.Util.IAttributeSet) });
+			Android.Views.View view = (Android.Views.View)constructor.Invoke(new object[] { context, null });
+			string id = (string)element.Attribute(XName.Get("id", AndroidNamespace));
+			if (id != null)
+			{
+				view.Id = ResourceId("Id", id.Substring(id.IndexOf('/') + 1));
+			}
+			string text = (string)element.Attribute(XName.Get("text", AndroidNamespace));
+			Android.Widget.TextView textView = view as Android.Widget.TextView;
+			if (text != null && textView != null)
+			{
+				textView.Text = text.StartsWith("@string/") ? GetString(ResourceId("String", text.Substring(8))) : text;
+			}
+			foreach (XElement child in element.Elements())
+			{
+				((Android.Views.ViewGroup)view).AddView(Inflate(context, child));
+			}
+			return view;
+		}
+
+		/// <summary>
+		/// The view class of a layout element: the class of the app (the context's assembly)
+		/// registered with that Java name, else the stand-in of android.widget or android.view.
+		/// </summary>
+		static Type ViewType(string name, Assembly app)
+		{
+			string[] javaNames = name.Contains(".") ? new[] { name } :
+				new[] { "android.widget." + name, "android.view." + name };
+			foreach (string javaName in javaNames)
+			{
+				foreach (Type type in app.GetTypes())
+				{
+					RegisterAttribute register = type.GetCustomAttribute<RegisterAttribute>(false);
+					if (register != null && register.Name == javaName.Replace('.', '/'))
+					{
+						return type;
+					}
+				}
+				string[] parts = javaName.Split('.');
+				for (int i = 0; i < parts.Length - 1; i++)
+				{
+					parts[i] = char.ToUpperInvariant(parts[i][0]) + parts[i].Substring(1);
+				}
+				Type standIn = typeof(Resources).Assembly.GetType(string.Join(".", parts));
+				if (standIn != null)
+				{
+					return standIn;
+				}
+			}
+			throw new Android.Views.InflateException("Error inflating class " + name);
+		}
+
+		static Assembly DesignerAssembly()
+		{
+			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				if (assembly.GetCustomAttribute<ResourceDesignerAttribute>() != null)
+				{
+					return assembly;
+				}
+			}
+			throw new NotFoundException("No assembly has a Resource class");
+		}
+
+		/// <summary>
+		/// The nested class of the app's Resource class for a resource type, e.g. "String".
+		/// </summary>
+		static Type ResourceClass(string typeName)
+		{
+			Assembly assembly = DesignerAssembly();
+			Type resource = assembly.GetType(assembly.GetCustomAttribute<ResourceDesignerAttribute>().FullName);
+			return resource.GetNestedType(typeName);
+		}
+
+		static string ResourceName(int id, string typeName)
+		{
+			foreach (FieldInfo field in ResourceClass(typeName).GetFields())
+			{
+				if (field.IsLiteral && (int)field.GetRawConstantValue() == id)
+				{
+					return field.Name;
+				}
+			}
+			throw new NotFoundException(typeName + " resource ID #0x" + id.ToString("x"));
+		}
+
+		static int ResourceId(string typeName, string name)
+		{
+			FieldInfo field = ResourceClass(typeName).GetField(name);
+			if (field == null)
+			{
+				throw new NotFoundException("No " + typeName + " resource named " + name);
+			}
+			return (int)field.GetRawConstantValue();
+		}
+
+		public class NotFoundException : Android.Util.AndroidRuntimeException
+		{
+			public NotFoundException(string message) : base(message) { }
+		}
 
 		public Android.Util.DisplayMetrics DisplayMetrics
 		{

@@ -3,6 +3,9 @@
 // time runs on the clock; the length of WAV and Ogg Vorbis data is read from the file so a sound
 // that does not loop stops at its end. SoundPool's LoadComplete is posted to the UI thread (run by
 // Application.RunPendingUiActions), as Android posts it to the main looper.
+//
+// Host side: SoundPool.IsStreamPlaying(streamID) and SoundPool.PlayingStreams (the ids of the
+// streams still playing) tell what the pool plays.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -533,6 +536,29 @@ namespace Android.Media
 				RemoveFinishedStreams();
 				PlayingStream stream;
 				return streams.TryGetValue(streamID, out stream) && !stream.Paused;
+			}
+		}
+
+		/// <summary>
+		/// Host side: the ids of the streams still playing (not stopped, paused or at their end).
+		/// </summary>
+		public int[] PlayingStreams
+		{
+			get
+			{
+				lock (samples)
+				{
+					RemoveFinishedStreams();
+					List<int> playing = new List<int>();
+					foreach (KeyValuePair<int, PlayingStream> pair in streams)
+					{
+						if (!pair.Value.Paused)
+						{
+							playing.Add(pair.Key);
+						}
+					}
+					return playing.ToArray();
+				}
 			}
 		}
 

@@ -462,6 +462,14 @@ namespace Android.Views
 	}
 	#endregion
 
+	/// <summary>
+	/// A layout could not be inflated.
+	/// </summary>
+	public class InflateException : AndroidRuntimeException
+	{
+		public InflateException(string message) : base(message) { }
+	}
+
 	public class ContextThemeWrapper : ContextWrapper
 	{
 		public ContextThemeWrapper() { }

@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.GooglePlayServices.Auth (Android.Gms.Auth.Api.SignIn). Sign-in signs
-// nobody in: SilentSignIn fails (SIGN_IN_REQUIRED), and GetSignedInAccountFromIntent fails unless
-// a test has set GoogleSignIn.TestAccount, the account the sign-in screen then gives back.
+// nobody in: SilentSignIn fails (SIGN_IN_REQUIRED) and GetSignedInAccountFromIntent fails, unless
+// a test has set GoogleSignIn.TestAccount, the account the user signs in with, which both then
+// give back.
 using System;
 using Android.App;
 using Android.Content;
@@ -12,8 +13,8 @@ namespace Android.Gms.Auth.Api.SignIn
 	public class GoogleSignIn : Java.Lang.Object
 	{
 		/// <summary>
-		/// Set only by tests: the account a user signs in with on the sign-in screen. Null (the
-		/// default) means nobody signs in.
+		/// Set only by tests: the account a user signs in with (on the sign-in screen, or silently
+		/// as one signed in before). Null (the default) means nobody signs in.
 		/// </summary>
 		public static GoogleSignInAccount TestAccount { get; set; }
 
@@ -72,17 +73,6 @@ namespace Android.Gms.Auth.Api.SignIn
 		public string Email { get; private set; }
 	}
 
-	public class GoogleSignInResult : Java.Lang.Object
-	{
-		public GoogleSignInResult(GoogleSignInAccount account)
-		{
-			SignInAccount = account;
-		}
-
-		public bool IsSuccess { get { return SignInAccount != null; } }
-		public GoogleSignInAccount SignInAccount { get; private set; }
-	}
-
 	public class GoogleSignInClient : Java.Lang.Object
 	{
 		public const string SignInAction = "com.google.android.gms.auth.GOOGLE_SIGN_IN";
@@ -113,10 +103,15 @@ namespace Android.Gms.Auth.Api.SignIn
 		}
 
 		/// <summary>
-		/// Nobody is signed in on this host, so this fails with SIGN_IN_REQUIRED.
+		/// The account of GoogleSignIn.TestAccount; without one this fails with SIGN_IN_REQUIRED.
 		/// </summary>
 		public Task SilentSignIn()
 		{
+			GoogleSignInAccount account = GoogleSignIn.TestAccount;
+			if (account != null)
+			{
+				return Task.FromResult(account);
+			}
 			return Task.FromException(new ApiException(CommonStatusCodes.SignInRequired, "Sign in required"));
 		}
 

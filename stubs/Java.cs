@@ -1,9 +1,11 @@
 // Stand-in for the Java.* bindings of Mono.Android (Java.Lang, Java.IO, Java.Util, Java.Interop).
 // There is no Java VM: Java.Lang.Object is a plain managed object with a unique handle, and
-// objects can be found again by that handle (GetObject), as the runtime does for peers.
+// objects can be found again by that handle (GetObject), as the runtime does for peers; for a
+// Java object of a stand-in (see JNIEnv) GetObject makes the peer.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
 using System.Threading;
 using Android.Runtime;
 
@@ -24,7 +26,12 @@ namespace Java.Lang
 
 		public Object()
 		{
-			Register(new IntPtr(Interlocked.Increment(ref lastHandle)));
+			Register(NewHandle());
+		}
+
+		internal static IntPtr NewHandle()
+		{
+			return new IntPtr(Interlocked.Increment(ref lastHandle));
 		}
 
 		public Object(IntPtr handle, JniHandleOwnership transfer)
@@ -78,7 +85,9 @@ namespace Java.Lang
 		}
 
 		/// <summary>
-		/// The live object with this handle, or null when there is none (or it is not a T).
+		/// The live object with this handle, or null when there is none (or it is not a T). For a
+		/// Java object of a stand-in (JNIEnv) with no peer of type T yet, a T is made with its
+		/// (handle, ownership) constructor, as the runtime makes peers.
 		/// </summary>
 		public static T GetObject<T>(IntPtr handle, JniHandleOwnership transfer) where T : class, IJavaObject
 		{
@@ -90,12 +99,17 @@ namespace Java.Lang
 			{
 				WeakReference<Object> peer;
 				Object target;
-				if (peers.TryGetValue(handle, out peer) && peer.TryGetTarget(out target))
+				if (peers.TryGetValue(handle, out peer) && peer.TryGetTarget(out target) && target is T)
 				{
-					return target as T;
+					return (T)(object)target;
 				}
 			}
-			return null;
+			if (!JNIEnv.IsJavaObject(handle))
+			{
+				return null;
+			}
+			return (T)Activator.CreateInstance(typeof(T), BindingFlags.Instance | BindingFlags.Public |
+				BindingFlags.NonPublic, null, new object[] { handle, transfer }, null);
 		}
 
 		public static T GetObject<T>(IntPtr jnienv, IntPtr handle, JniHandleOwnership transfer) where T : class, IJavaObject

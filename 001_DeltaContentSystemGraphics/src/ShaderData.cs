@@ -347,6 +347,9 @@ namespace Delta.ContentSystem.Graphics
                         this.DataStreamSize = reader.ReadInt32();
 
                         var variableCount = reader.ReadInt32();
+                        // Cleared first, so loading the same instance again does not find its
+                        // variables already there.
+                        ShaderVariables.Clear();
                         for (var i = 0; i < variableCount; i++)
                         {
                             var variable = new ShaderVariable();
@@ -476,6 +479,8 @@ namespace Delta.ContentSystem.Graphics
                     return new PostScreenGlowShaderFeature(reader);
                 case ShaderFeatureFlags.PostScreenDownsample:
                     return new PostScreenDownsample(reader);
+                case ShaderFeatureFlags.PostScreenFogOfWar:
+                    return new FogOfWarShaderFeature(reader);
                 default:
                     // An unknown flag throws, and because the feature's data length is not stored,
                     // the rest of the stream cannot be skipped; Load catches this.

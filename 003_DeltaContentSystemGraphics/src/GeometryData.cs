@@ -609,13 +609,6 @@ namespace Delta.ContentSystem.Graphics
 			int oldNumberOfVertices = NumberOfUsedVertices;
 			int oldNumberOfIndices = NumberOfUsedIndices;
 
-			// The offset is written into the other mesh's own vertex data, so adding the same mesh
-			// twice moves it twice.
-			for (int i = 0; i < otherMeshGeometrySharingMaterial.NumberOfUsedVertices; i++)
-			{
-				otherMeshGeometrySharingMaterial.ModifyVertexPosition(i, positionOffset);
-			}
-
 			int numberOfAddedVertices = otherMeshGeometrySharingMaterial.NumberOfUsedVertices;
 			var otherData = otherMeshGeometrySharingMaterial.stream.GetBuffer();
 			var dataLengthWeNeedToAdd = VertexDataLengthInBytes * otherMeshGeometrySharingMaterial.NumberOfUsedVertices;
@@ -625,6 +618,13 @@ namespace Delta.ContentSystem.Graphics
 			stream.Seek(VertexDataLengthInBytes * oldNumberOfVertices, SeekOrigin.Begin);
 			stream.Write(otherData, 0, dataLengthWeNeedToAdd);
 			numberOfUsedVerticesInternal += numberOfAddedVertices;
+
+			// The offset is applied to the copied vertices, so the other mesh keeps its own
+			// positions and can be added again at another offset.
+			for (int i = 0; i < numberOfAddedVertices; i++)
+			{
+				ModifyVertexPosition(oldNumberOfVertices + i, positionOffset);
+			}
 
 			AddNumberOfUsedIndices(otherMeshGeometrySharingMaterial.NumberOfUsedIndices);
 			for (int i = 0; i < otherMeshGeometrySharingMaterial.NumberOfUsedIndices; i++)
@@ -815,16 +815,16 @@ namespace Delta.ContentSystem.Graphics
 			// Only 8 shared corners are used, with no per-face normals or UVs. heightOffset and
 			// setColor are not used, and the mesh is centered on z.
 			var info = new GeometryData(meshName, 8, vertexFormat, 36, true, false);
-			// Positions are written one after another through element 0. This is only a tight
-			// layout when the format holds nothing but the position.
-			info.Format.Elements[0].SaveData(info.writer, new Vector(-halfWidth, -halfDepth, halfHeightUp), false);
-			info.Format.Elements[0].SaveData(info.writer, new Vector(halfWidth, -halfDepth, halfHeightUp), false);
-			info.Format.Elements[0].SaveData(info.writer, new Vector(-halfWidth, -halfDepth, halfHeightDown), false);
-			info.Format.Elements[0].SaveData(info.writer, new Vector(halfWidth, -halfDepth, halfHeightDown), false);
-			info.Format.Elements[0].SaveData(info.writer, new Vector(halfWidth, halfDepth, halfHeightUp), false);
-			info.Format.Elements[0].SaveData(info.writer, new Vector(-halfWidth, halfDepth, halfHeightUp), false);
-			info.Format.Elements[0].SaveData(info.writer, new Vector(halfWidth, halfDepth, halfHeightDown), false);
-			info.Format.Elements[0].SaveData(info.writer, new Vector(-halfWidth, halfDepth, halfHeightDown), false);
+			// Each corner is written at its own vertex; the other elements get zero UVs and
+			// normals and a white colour.
+			info.SetVertexData(0, new Vector(-halfWidth, -halfDepth, halfHeightUp), Point.Zero);
+			info.SetVertexData(1, new Vector(halfWidth, -halfDepth, halfHeightUp), Point.Zero);
+			info.SetVertexData(2, new Vector(-halfWidth, -halfDepth, halfHeightDown), Point.Zero);
+			info.SetVertexData(3, new Vector(halfWidth, -halfDepth, halfHeightDown), Point.Zero);
+			info.SetVertexData(4, new Vector(halfWidth, halfDepth, halfHeightUp), Point.Zero);
+			info.SetVertexData(5, new Vector(-halfWidth, halfDepth, halfHeightUp), Point.Zero);
+			info.SetVertexData(6, new Vector(halfWidth, halfDepth, halfHeightDown), Point.Zero);
+			info.SetVertexData(7, new Vector(-halfWidth, halfDepth, halfHeightDown), Point.Zero);
 			info.Indices = new ushort[] { 0, 1, 2, 2, 1, 3, 4, 5, 6, 6, 5, 7, 5, 0, 7, 7, 0, 2, 1, 4, 3, 3, 4, 6, 5, 4, 0, 0, 4, 1, 6, 7, 3, 3, 7, 2 };
 			return info;
 		}
@@ -981,12 +981,11 @@ namespace Delta.ContentSystem.Graphics
 			// Create a fan connecting the top vertex to the top latitude ring.
 			for (int i = 0; i < horizontalSegments; i++)
 			{
-				// currentVertex is the top pole's index. currentVertex-2-i walks the last ring
-				// backwards, which looks wrong: the top pole is currentVertex, not
-				// currentVertex-1.
-				info.Indices[currentIndex++] = (ushort)(currentVertex - 1);
-				info.Indices[currentIndex++] = (ushort)(currentVertex - 2 - ((i + 1) % horizontalSegments));
-				info.Indices[currentIndex++] = (ushort)(currentVertex - 2 - i);
+				// currentVertex is the top pole's index; currentVertex-1-i walks the last ring
+				// backwards.
+				info.Indices[currentIndex++] = (ushort)currentVertex;
+				info.Indices[currentIndex++] = (ushort)(currentVertex - 1 - ((i + 1) % horizontalSegments));
+				info.Indices[currentIndex++] = (ushort)(currentVertex - 1 - i);
 			}
 
 			return info;

@@ -138,13 +138,10 @@ namespace Delta.Multimedia
 				return;
 			else if (IsDataLoaded)
 			{
-                // While paused, Play only clears the flag and does not restart the native stream.
-                // Update resumes once Paused is false.
-                if (!Paused)
-                    PlayNative();
-
-                else
-                    Paused = !Paused;
+                // While paused, Play clears the flag and the native stream resumes where it was
+                // paused.
+                Paused = false;
+                PlayNative();
 			}
 			else
                 Log.Warning("The music '" + Name + "' could not be loaded, unable to play music!");
@@ -153,7 +150,12 @@ namespace Delta.Multimedia
         /// <summary>
         /// Pauses the music.
         /// </summary>
-        public void Pause() { Paused = true; }
+        public void Pause() { Paused = true; PauseNative(); }
+
+        /// <summary>
+        /// Pauses the native stream, keeping its position.
+        /// </summary>
+        protected abstract void PauseNative();
 		
 		/// <summary>
 		/// This method will stop the music. All time and playing information is lost.

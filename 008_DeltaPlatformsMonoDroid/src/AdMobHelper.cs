@@ -4,6 +4,7 @@ using System.Diagnostics;
 using Android.App;
 using Android.Runtime;
 using Android.Widget;
+using Activity = Android.App.Activity;
 
 namespace Delta.Platforms.MonoDroid
 {

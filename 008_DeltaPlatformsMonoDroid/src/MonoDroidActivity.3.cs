@@ -62,6 +62,8 @@ namespace Delta.Platforms.MonoDroid
 				.Build();
 			signInClient = GoogleSignIn.GetClient(this, signInOptions);
 			glSession = new GoogleSession(this);
+			BrandBoost.BrandBoostHelper.Create(this);
+			StartService(new Intent(this, typeof(Push.LocalService)));
 
 			// On TV, SupportsWebView is turned off. SetupActivity already ran the same check, so
 			// this repeats it.
@@ -95,10 +97,10 @@ namespace Delta.Platforms.MonoDroid
 				Android.Gms.Tasks.Task silentSignIn = signInClient.SilentSignIn();
 				if (silentSignIn.IsSuccessful)
 				{
-					GoogleSignInResult result = (GoogleSignInResult)silentSignIn.Result;
-					if (result.IsSuccess)
+					GoogleSignInAccount account = (GoogleSignInAccount)silentSignIn.Result;
+					if (account != null)
 					{
-						SignInSucceeded(result.SignInAccount);
+						SignInSucceeded(account);
 					}
 				}
 			}

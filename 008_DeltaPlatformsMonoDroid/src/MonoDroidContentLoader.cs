@@ -55,8 +55,7 @@ namespace Delta.Platforms.MonoDroid
 		/// </summary>
 		public static string GetStringContent(string contentFile)
 		{
-			// Line breaks are dropped because each line is appended without a separator, so "a\nb"
-			// comes back as "ab".
+			// Each line is appended with a '\n' after it, so "a\r\nb" comes back as "a\nb\n".
 			StringBuilder sb = new StringBuilder();
 			
 			try
@@ -68,7 +67,7 @@ namespace Delta.Platforms.MonoDroid
 
 					while ((line = sr.ReadLine()) != null)
 					{
-						sb.Append(line);
+						sb.Append(line).Append('\n');
 					}
 				}
 			}

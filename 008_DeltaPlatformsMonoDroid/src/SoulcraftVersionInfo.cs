@@ -12,7 +12,7 @@ namespace Delta.SoulcraftVersionInfo
 		/// <summary>
 		/// Paid builds show no ads; this build is the free one.
 		/// </summary>
-		public static readonly bool IsAdFree = false;
+		public static bool IsAdFree = false;
 	}
 
 	/// <summary>
@@ -25,6 +25,22 @@ namespace Delta.SoulcraftVersionInfo
 		/// none, so no licence check can succeed with it.
 		/// </summary>
 		public string StorePublicKey = "";
+
+		/// <summary>
+		/// Version code of the main expansion file, part of its name main.VERSION.PACKAGE.obb.
+		/// </summary>
+		public int ExpansionMainVersion = 1;
+
+		/// <summary>
+		/// Version code of the patch expansion file; empty while the game has no patch.
+		/// </summary>
+		public string ExpansionPatchVersion = "";
+
+		/// <summary>
+		/// Sizes in bytes of the expansion files uploaded to the store (0: none).
+		/// </summary>
+		public long ExpansionMainFileSizeBytes;
+		public long ExpansionPatchFileSizeBytes;
 	}
 
 	public static class PlatformHelper

@@ -173,6 +173,14 @@ namespace Delta.Utilities.Datatypes
 			Z *= factor;
 		}
 
+		/// <summary>
+		/// X and Y as a point; Z is dropped.
+		/// </summary>
+		public Point ToPoint()
+		{
+			return new Point(X, Y);
+		}
+
 		public override string ToString()
 		{
 			return "(" + X.ToString(CultureInfo.InvariantCulture) + ", " +

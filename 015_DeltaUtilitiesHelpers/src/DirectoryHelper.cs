@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 namespace Delta.Utilities.Helpers
 {
@@ -23,6 +24,26 @@ namespace Delta.Utilities.Helpers
 		{
 			return Environment.GetFolderPath(Environment.SpecialFolder.Personal,
 				Environment.SpecialFolderOption.Create);
+		}
+
+		/// <summary>
+		/// Deletes the directory with all its files and subdirectories, if it is there. A failure
+		/// (a file in use, no right to delete) is thrown with throwOnError, else logged.
+		/// </summary>
+		public static void Delete(string path, bool throwOnError)
+		{
+			try
+			{
+				if (Directory.Exists(path))
+				{
+					Directory.Delete(path, true);
+				}
+			}
+			catch (Exception ex) when (!throwOnError &&
+				(ex is IOException || ex is UnauthorizedAccessException))
+			{
+				Log.Warning("Could not delete the directory " + path + ": " + ex.Message);
+			}
 		}
 	}
 }

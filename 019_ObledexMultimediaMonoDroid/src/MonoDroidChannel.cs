@@ -44,8 +44,8 @@ namespace Delta.Multimedia.MonoDroid
 
 			if (startedPlayback == true)
 			{
-				// Stop if we have exceeded the length of the sound or if someone has set sound to be stopped.
-				if ( (Time.Milliseconds - timeStarted) > parent.Length * 1000f ||
+				// Stop if a sound that does not loop has exceeded its length or if someone has set sound to be stopped.
+				if ( (!parent.Looping && (Time.Milliseconds - timeStarted) > parent.Length * 1000f) ||
 					parent.State == MediaState.Stopped )
 					StopNative();
 			}

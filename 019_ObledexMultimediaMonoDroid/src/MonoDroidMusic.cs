@@ -117,9 +117,9 @@ namespace Delta.Multimedia.MonoDroid
 		{
 			isPlaying = true;
 
-			// State can still read Playing after a background pause, so pausedAfterHome forces
-			// Start to run again.
-			if (State != MediaState.Playing || pausedAfterHome)
+			// The player itself tells whether it plays: State can still read Playing after a
+			// pause or a stop.
+			if (!Player.IsPlaying)
 			{
 				// Reading Player loads and prepares the MediaPlayer on first use.
 				Player.Start();
@@ -132,7 +132,20 @@ namespace Delta.Multimedia.MonoDroid
 		protected override void StopNative()
 		{
 			if (nativePlayer != null)
+			{
+				// A stopped player must be prepared again before it can start.
 				nativePlayer.Stop();
+				nativePlayer.Prepare();
+			}
+		}
+
+		/// <summary>
+		/// Pauses playback; PlayNative resumes it where it was paused.
+		/// </summary>
+		protected override void PauseNative()
+		{
+			if (nativePlayer != null && nativePlayer.IsPlaying)
+				nativePlayer.Pause();
 		}
 		/// <summary>
 		/// Updates native stuff.

@@ -152,9 +152,11 @@ namespace Delta.Multimedia.MonoDroid
 		{
 			if (soundHandle != -1)
 			{
-				// Stop is given the sample handle here, not a stream id, and Unload frees the
-				// sample in the shared pool. The handle stays in soundsDict after unloading.
-				Pool.Stop(soundHandle);
+				// Each channel of this sound stops its own stream, then Unload frees the sample in
+				// the shared pool. The handle stays in soundsDict after unloading.
+				foreach (SoundChannel channel in SoundChannel.Channels.ToArray())
+					if (channel != null && channel.ParentSound == this)
+						channel.StopNative();
 				Pool.Unload(soundHandle);
 				soundHandle = -1;
 			}

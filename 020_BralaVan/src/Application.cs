@@ -84,6 +84,9 @@ namespace BralaVan
 		private static void CreateEngineModules()
 		{
 			Factory.Create<Time>();
+			Factory.Create<Delta.ContentSystem.ContentManager>();
+			Factory.Create<Delta.Graphics.Graphic>();
+			Factory.Create<Delta.InputSystem.Input>();
 		}
 
 		/// <summary>

@@ -64,6 +64,12 @@ namespace BralaVan
 		/// </summary>
 		public static bool UseAdvancedShaderFeatures { get; set; }
 
+		/// <summary>
+		/// Whether pixel shaders may use derivatives (GL_OES_standard_derivatives), found out by
+		/// the graphic module when it starts.
+		/// </summary>
+		public static bool SupportsShaderDerivatives { get; set; }
+
 		public static bool UseRealtimeShadow { get; set; }
 
 		public static string FilePath

@@ -13,7 +13,12 @@ namespace Delta.ContentSystem.Graphics.ShaderFeatures
         public ShaderFeatureFlags ShaderFeature { get { return ShaderFeatureFlags.PostScreenFogOfWar; } }
 
         /// <inheritdoc/>
+        public ShaderFeatureFlags RequiredShaderFeatures { get { return ShaderFeatureFlags.Basic; } }
+
+        /// <inheritdoc/>
         public Dictionary<string, object> Parameters { get { return new Dictionary<string, object>(); } }
+
+        public FogOfWarShaderFeature() { }
 
         /// <summary>
         /// Load reads nothing, so constructing from a reader leaves the stream position unchanged;

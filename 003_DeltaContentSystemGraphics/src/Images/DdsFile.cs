@@ -171,6 +171,7 @@ namespace Delta.ContentSystem.Graphics.Images
 					// Uncompressed data is width * height * bytes per pixel, e.g. 64x64 RGBA is
 					// 16384 bytes.
 					numberOfBytes = imageInfo.Width * imageInfo.Height * (imageInfo.BitCount / 8);
+					imageInfo.Stride = imageInfo.Width * (imageInfo.BitCount / 8);
 					// Only 3 or 4 byte pixels are accepted, and the byte count must agree with the
 					// alpha flag.
 					if ((imageInfo.HasAlpha ? 4 : 3) != (imageInfo.BitCount / 8))
@@ -205,8 +206,10 @@ namespace Delta.ContentSystem.Graphics.Images
 					numberOfPixels = (Helpers.MathHelper.Max(1, width / DxtBlockSizeInPixel)) *
 					                 (Helpers.MathHelper.Max(1, height / DxtBlockSizeInPixel));
 					// Multiplying by the smallest block size gives the block size for every
-					// format, since it is set to 8 or 16 to match.
-					var mipmapByteSize = numberOfPixels * imageInfo.MinimumMipmapByteSize;
+					// format, since it is set to 8 or 16 to match; uncompressed levels hold
+					// width * height pixels.
+					var mipmapByteSize = false ?
+						width * height * (imageInfo.BitCount / 8) : numberOfPixels * imageInfo.MinimumMipmapByteSize;
 					// Every compressed level holds at least one full block, even 1x1 or 2x2
 					// levels.
 					if (imageInfo.CompressionType != DxtCompressionType.None && mipmapByteSize < imageInfo.MinimumMipmapByteSize)
@@ -217,7 +220,8 @@ namespace Delta.ContentSystem.Graphics.Images
 					mipInfo.Width = width;
 					mipInfo.Height = height;
 					mipInfo.DataLength = mipmapByteSize;
-					mipInfo.Stride = Helpers.MathHelper.Max(1, width / DxtBlockSizeInPixel) * dxtBlockSizeInByte;
+					mipInfo.Stride = imageInfo.CompressionType == DxtCompressionType.None ? width * (imageInfo.BitCount / 8) :
+						Helpers.MathHelper.Max(1, width / DxtBlockSizeInPixel) * dxtBlockSizeInByte;
 					// Levels follow each other after the top level, so each offset is the top size
 					// plus all smaller levels before it.
 					mipInfo.Offset = numberOfBytes + numberOfMipmapBytes;

@@ -347,6 +347,7 @@ namespace Delta.InputSystem.MonoDroid.Devices
 				case Keycode.ButtonThumbr :
 					foundGamePadButton = GamePadButton.RightStick;
 					break;		
+				case Keycode.ButtonSelect :
 				case Keycode.Back :
 					foundGamePadButton = GamePadButton.Back;
 					break;		

@@ -184,9 +184,9 @@ namespace Delta.Platforms.MonoDroid.Downloader
                 // Remove all old expansion files
                 foreach (var filepath in Directory.EnumerateFiles(DirectoryHelper.GetBaseDirectory(), "*.obb"))
                 {
-                    // The enumerated entries are full paths, while the stored names are bare file
-                    // names.
-                    if (!(filepath.StartsWith(patchExpansionFile)) && !(filepath.Equals(mainExpansionFile)))
+                    // The enumerated entries are full paths, so their file names are compared with
+                    // the stored names.
+                    if (!(Path.GetFileName(filepath).StartsWith(patchExpansionFile)) && !(Path.GetFileName(filepath).Equals(mainExpansionFile)))
                     {
                         File.Delete(filepath);
                         Log.Info("SC", "Deleted old content file " + filepath);
@@ -601,7 +601,7 @@ namespace Delta.Platforms.MonoDroid.Downloader
                 }
 
                 // We don't check for patch if it is length 0
-                if (Delta.SoulcraftVersionInfo.PlatformHelper.GetPlatform().ExpansionPatchVersion.Length > 0)
+                if (Delta.SoulcraftVersionInfo.PlatformHelper.GetPlatform().ExpansionPatchFileSizeBytes != 0)
                 {
                     filepath = FileHelper.GetSdCardPath() + "/" + patchExpansionFile;
                     Android.Util.Log.Info("SC", "Checking validity of file " + filepath);

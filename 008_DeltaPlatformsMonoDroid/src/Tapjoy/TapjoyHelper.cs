@@ -24,7 +24,7 @@ namespace Delta.Platforms.MonoDroid.Tapjoy
 			
 			JValue[] parameters = new JValue[ 3 ] { 
 				new JValue(context),
-				new JValue(new Java.Lang.Boolean(enableLogging)), 
+				new JValue(enableLogging), 
 				new JValue(setParentLayout)
 			};
 

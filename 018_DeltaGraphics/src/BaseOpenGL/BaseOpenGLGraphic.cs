@@ -71,11 +71,14 @@ namespace Delta.Graphics.BaseOpenGL
 			if (extensionDesc == null)
 				return;
 			if (extensionDesc.Length == 0) //ncrunch: no coverage start
+			{
+				Log.Info("-> There are no loadable extensions.");
 				return;
+			}
 			foreach (var ext in extensionDesc)
 			{
 				IntPtr address = internalContext.GetAddress(functionPrefix + ext.Name);
-				if ((uint)(int)address >= MinValidAddress) //Not really valid but constant from OpenTK BindingsBase.cs
+				if ((long)address >= MinValidAddress) //Not really valid but constant from OpenTK BindingsBase.cs
 				{
 					var functionDelegate = Marshal.GetDelegateForFunctionPointer(address, ext.FieldType);
 					ext.SetValue(null, functionDelegate);

@@ -139,6 +139,22 @@ namespace Delta.Graphics.BaseOpenGL
 				return -1;
 			}
 
+			string linkStatus = GetProgramErrorLog();
+			if (!String.IsNullOrEmpty(linkStatus))
+			{
+				// These driver messages only say that linking went well (or name the stage a
+				// message came from), so they are removed and only the rest is logged as warnings.
+				string shaderCorrect = linkStatus.Replace("Vertex shader(s) linked, fragment shader(s) linked.\n", "");
+				shaderCorrect = shaderCorrect.Replace("Fragment shader(s) linked, vertex shader(s) linked.", "");
+				shaderCorrect = shaderCorrect.Replace("--From Vertex Shader:", "");
+				shaderCorrect = shaderCorrect.Replace("--From Fragment Shader:", "");
+				shaderCorrect = shaderCorrect.Replace("Link was successful.", "");
+				shaderCorrect = shaderCorrect.Replace("No errors.", "");
+				if (shaderCorrect.Trim().Length > 0)
+					Log.Warning("The shader " + Name + "  can be loaded, but the following warnings were reported: " +
+						shaderCorrect);
+			}
+
 			// The program is made current as soon as it has linked.
 			UseProgram();
 			return shaderHandle;

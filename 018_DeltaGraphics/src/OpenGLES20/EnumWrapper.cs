@@ -53,7 +53,7 @@ namespace Delta.Graphics.OpenGLES20
         {
             // The cast keeps the numeric value unchanged, so an engine enum value only maps
             // correctly if it equals the matching All constant.
-            return (OpenTK.Graphics.ES20.All)enumValue.internalValue;
+            return (OpenTK.Graphics.ES20.All)enumValue.internalValue.ToInt();
         }
         
         /// <summary>

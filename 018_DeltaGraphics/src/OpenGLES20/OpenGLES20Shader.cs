@@ -49,7 +49,9 @@ namespace Delta.Graphics.OpenGLES20
 			{
 				int length = 0;
 				GL.GetShader(shader, All.InfoLogLength, ref length);
-				return "";
+				var log = new StringBuilder(length);
+				GL.GetShaderInfoLog(shader, length, ref length, log);
+				result = log.ToString();
 			}
 			catch (Exception ex)
 			{

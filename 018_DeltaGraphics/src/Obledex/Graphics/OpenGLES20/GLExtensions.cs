@@ -503,4 +503,16 @@ namespace Delta.Graphics.OpenGLES20
 
         #endregion
     }
+
+    /// <summary>
+    ///   Provided by GL_ARB_draw_buffers: the buffers DrawBuffersARB draws into.
+    /// </summary>
+    public enum ArbDrawBuffers : uint
+    {
+        MaxDrawBuffersArb = 0x8824,
+        DrawBuffer0Arb = 0x8825,
+        DrawBuffer1Arb = 0x8826,
+        DrawBuffer2Arb = 0x8827,
+        DrawBuffer3Arb = 0x8828
+    }
 }

@@ -1,0 +1,11 @@
+namespace Delta.InputSystem.Buttons
+{
+	/// <summary>
+	/// The two analog sticks of a gamepad.
+	/// </summary>
+	public enum GamePadStick
+	{
+		Left,
+		Right,
+	}
+}
