@@ -208,7 +208,7 @@ namespace Delta.ContentSystem.Graphics.Images
 					// Multiplying by the smallest block size gives the block size for every
 					// format, since it is set to 8 or 16 to match; uncompressed levels hold
 					// width * height pixels.
-					var mipmapByteSize = false ?
+					var mipmapByteSize = imageInfo.CompressionType == DxtCompressionType.None ?
 						width * height * (imageInfo.BitCount / 8) : numberOfPixels * imageInfo.MinimumMipmapByteSize;
 					// Every compressed level holds at least one full block, even 1x1 or 2x2
 					// levels.
