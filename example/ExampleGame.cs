@@ -1,4 +1,6 @@
 using BralaVan;
+using Delta.InputSystem;
+using Delta.Multimedia;
 using Delta.Platforms.MonoDroid;
 using Delta.Utilities.Helpers;
 
@@ -6,7 +8,8 @@ namespace Example
 {
 	/// <summary>
 	/// The game's part: the engine finds this MainStarter and runs it once the surface exists.
-	/// The game counts its frames and quits after FramesToRun.
+	/// The game counts its frames, plays a click when the screen is tapped and quits after
+	/// FramesToRun.
 	/// </summary>
 	public class ExampleGame : MonoDroidMainStarter
 	{
@@ -16,9 +19,18 @@ namespace Example
 
 		public override void StartMainMethod()
 		{
-			Application.Start(null, delegate
+			Sound click = null;
+			Application.Start(delegate
+			{
+				click = Sound.Create("Click");
+			}, delegate
 			{
 				Frames++;
+				if (Input.Touch.GetState(0) == InputState.Released)
+				{
+					Log.Info("Tapped, playing the click");
+					click.Play();
+				}
 				if (Frames == FramesToRun)
 				{
 					Log.Info("Example game ran " + Frames + " frames, quitting");
