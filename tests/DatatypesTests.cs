@@ -72,7 +72,7 @@ namespace Delta.Tests
 		[Fact]
 		public void ColorStringAndBinaryRoundTrip()
 		{
-			var color = new Color(1f / 3, 0.25f, 0.1f, 0.5f);
+			var color = new Color(1f / 3, 0.2f, 0.6f, 0.4f);
 			Assert.True(color == Color.FromString(color.ToString()));
 			Assert.True(new Color(1, 0.5f, 0) == Color.FromString("1, 0.5, 0"));
 

@@ -16,7 +16,6 @@ using Delta.Utilities;
 using Rectangle = Delta.Utilities.Datatypes.Rectangle;
 using Size = Delta.Utilities.Datatypes.Size;
 using Vector = Delta.Utilities.Datatypes.Vector;
-using Delta.InputSystem.Devices.Mouse;
 using Color = Delta.Utilities.Datatypes.Color;
 
 namespace Delta.Rendering
@@ -56,6 +55,15 @@ namespace Delta.Rendering
 
 				return instance;
 			}
+		}
+
+		/// <summary>
+		/// The materials are drawn after the game's code queued them, in the render part of each
+		/// tick.
+		/// </summary>
+		public override ModuleRunType ModuleRunType
+		{
+			get { return ModuleRunType.Render; }
 		}
 
 		public static RenderPasses RenderPass;
@@ -703,6 +711,52 @@ namespace Delta.Rendering
 
 				drawArea.BottomRight.Save( geometryData.writer );
 				material.diffuseMap.uv.BottomRight.Save( geometryData.writer );
+			}
+
+			/// <summary>
+			/// Same as the plain 2D quad, but the UVs come from the caller, for example the part
+			/// of the image a clip area leaves.
+			/// </summary>
+			internal void Add( BaseMaterial material, Rectangle drawArea, Rectangle overwriteUv )
+			{
+				GetRenderGeometryLists( material, true, 8, 16 );
+
+				int verticesIndex;
+
+				GeometryData geometryData = GetGeometryAndAddQuad( material, out verticesIndex );
+
+				if ( geometryData.HasDataChanged == false && verticesIndex > 0 )
+					geometryData.writer.BaseStream.Seek( verticesIndex * geometryData.VertexDataLengthInBytes, SeekOrigin.Begin );
+
+				geometryData.HasDataChanged = true;
+
+				if ( material.IsCompressed )
+				{
+					SaveCompressedPosition( drawArea.TopLeft, geometryData.writer );
+					SaveCompressedUV( overwriteUv.TopLeft, geometryData.writer );
+
+					SaveCompressedPosition( drawArea.TopRight, geometryData.writer );
+					SaveCompressedUV( overwriteUv.TopRight, geometryData.writer );
+
+					SaveCompressedPosition( drawArea.BottomLeft, geometryData.writer );
+					SaveCompressedUV( overwriteUv.BottomLeft, geometryData.writer );
+
+					SaveCompressedPosition( drawArea.BottomRight, geometryData.writer );
+					SaveCompressedUV( overwriteUv.BottomRight, geometryData.writer );
+					return;
+				}
+
+				drawArea.TopLeft.Save( geometryData.writer );
+				overwriteUv.TopLeft.Save( geometryData.writer );
+
+				drawArea.TopRight.Save( geometryData.writer );
+				overwriteUv.TopRight.Save( geometryData.writer );
+
+				drawArea.BottomLeft.Save( geometryData.writer );
+				overwriteUv.BottomLeft.Save( geometryData.writer );
+
+				drawArea.BottomRight.Save( geometryData.writer );
+				overwriteUv.BottomRight.Save( geometryData.writer );
 			}
 
 			public void Add( BaseMaterialColored material, Rectangle drawArea, float rotation )

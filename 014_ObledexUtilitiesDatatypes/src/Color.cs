@@ -9,7 +9,8 @@ namespace Delta.Utilities.Datatypes
 {
 	/// <summary>
 	/// A colour of four floats, red, green, blue and alpha, each 0 (none) to 1 (full). R is at
-	/// byte 0, G at 4, B at 8 and A at 12, the order Save writes and GL.Uniform4 takes them.
+	/// byte 0, G at 4, B at 8 and A at 12, the order GL.Uniform4 takes them (and Save writes
+	/// them, as bytes).
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit)]
 	[DebuggerDisplay("Color=({R}, {G}, {B}, {A})")]
@@ -134,22 +135,29 @@ namespace Delta.Utilities.Datatypes
 
 		#region ISaveBinary Implementation
 		/// <summary>
-		/// Writes R, G, B, A as four floats: 16 bytes. Load reads in the same order.
+		/// Writes R, G, B, A as one byte each (0 to 1 as 0 to 255, rounded and clamped): 4 bytes,
+		/// the size of a colour in vertex data, where the material quads write it. Load reads in
+		/// the same order.
 		/// </summary>
 		public void Save(BinaryWriter writer)
 		{
-			writer.Write(R);
-			writer.Write(G);
-			writer.Write(B);
-			writer.Write(A);
+			writer.Write(ToByte(R));
+			writer.Write(ToByte(G));
+			writer.Write(ToByte(B));
+			writer.Write(ToByte(A));
 		}
 
 		public void Load(BinaryReader reader)
 		{
-			R = reader.ReadSingle();
-			G = reader.ReadSingle();
-			B = reader.ReadSingle();
-			A = reader.ReadSingle();
+			R = reader.ReadByte() / 255f;
+			G = reader.ReadByte() / 255f;
+			B = reader.ReadByte() / 255f;
+			A = reader.ReadByte() / 255f;
+		}
+
+		private static byte ToByte(float channel)
+		{
+			return (byte)Math.Round(MathHelper.Clamp(channel) * 255);
 		}
 		#endregion
 	}

@@ -153,6 +153,15 @@ namespace Delta.Utilities.Helpers
 		{
 			return File.Exists(filePath);
 		}
+
+		/// <summary>
+		/// Forgets what was found about the device's storage (the SD card folder), when the
+		/// graphics device was reset: the app was away and the storage may have changed since.
+		/// </summary>
+		public static void Dispose()
+		{
+			ResetSdCardCheck();
+		}
 		#endregion
 	}
 }

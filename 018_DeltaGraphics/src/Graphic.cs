@@ -51,8 +51,8 @@ namespace Delta.Graphics
 		}
 
 		/// <summary>
-		/// Whether drawing tests against the depth buffer and each frame clears it. On when the
-		/// platform's settings ask for a depth buffer.
+		/// Whether drawing tests against the depth buffer (nearer pixels hide farther ones). Off
+		/// at the start; each frame clears the depth buffer when the platform has one.
 		/// </summary>
 		public static bool UseDepthBuffer
 		{
@@ -90,7 +90,6 @@ namespace Delta.Graphics
 			: base(setName, typeof(Time))
 		{
 			current = this;
-			useDepthBuffer = Settings.DepthBufferSize > 0;
 		}
 		#endregion
 
@@ -119,9 +118,9 @@ namespace Delta.Graphics
 		}
 
 		/// <summary>
-		/// Starts a frame: the whole resolution is the viewport and the screen (and depth buffer
-		/// when used) is cleared to Screen.BackgroundColor. After a device reset the render state
-		/// is applied again first.
+		/// Starts a frame: the whole resolution is the viewport, the screen is cleared to
+		/// Screen.BackgroundColor and the depth buffer, when there is one, too. After a device
+		/// reset the render state is applied again first.
 		/// </summary>
 		public override void Run()
 		{
@@ -132,7 +131,7 @@ namespace Delta.Graphics
 				SwitchDepthWrite(depthWrite);
 			}
 			SetViewportSize((int)Settings.Resolution.Width, (int)Settings.Resolution.Height);
-			Clear(Screen.BackgroundColor, useDepthBuffer);
+			Clear(Screen.BackgroundColor, Settings.DepthBufferSize > 0);
 		}
 
 		/// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using BralaVan;
 using BralaVan.Dynamic;
@@ -25,6 +26,12 @@ namespace Delta.ContentSystem
 		/// </summary>
 		protected Dictionary<string, List<ContentData>> contentDataDictionary =
 			new Dictionary<string, List<ContentData>>();
+
+		/// <summary>
+		/// The images and shaders that looked up their entry, which hold data of the graphics
+		/// device; Dispose releases them.
+		/// </summary>
+		private readonly List<WeakReference<Content>> graphicsContent = new List<WeakReference<Content>>();
 		#endregion
 
 		#region Properties
@@ -77,12 +84,36 @@ namespace Delta.ContentSystem
 		/// </summary>
 		protected internal virtual ContentData GetContentData(Content contentClass, string name, ContentType type)
 		{
+			if (type == ContentType.Image || type == ContentType.Shader)
+				lock (graphicsContent)
+					graphicsContent.Add(new WeakReference<Content>(contentClass));
 			List<ContentData> entries;
 			if (name != null && contentDataDictionary.TryGetValue(name, out entries))
 				foreach (ContentData entry in entries)
 					if (entry.Type == type)
 						return entry;
 			return null;
+		}
+
+		/// <summary>
+		/// Releases the loaded images and shaders (when the graphics device was reset, their
+		/// textures and programs are gone with it); they load again when used next.
+		/// </summary>
+		public void Dispose()
+		{
+			var loaded = new List<Content>();
+			lock (graphicsContent)
+			{
+				foreach (WeakReference<Content> reference in graphicsContent)
+				{
+					Content content;
+					if (reference.TryGetTarget(out content))
+						loaded.Add(content);
+				}
+				graphicsContent.Clear();
+			}
+			foreach (Content content in loaded)
+				content.Dispose();
 		}
 		#endregion
 	}

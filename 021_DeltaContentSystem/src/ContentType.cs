@@ -28,5 +28,6 @@ namespace Delta.ContentSystem
 		Sound,
 		Music,
 		Video,
+		Image,
 	}
 }

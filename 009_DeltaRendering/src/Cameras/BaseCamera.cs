@@ -3,7 +3,6 @@ using Delta.ContentSystem.Graphics;
 using BralaVan;
 using Delta.InputSystem;
 using Delta.InputSystem.Devices;
-using Delta.Rendering.GUI;
 using Delta.Utilities.Datatypes;
 using Delta.Utilities.Datatypes.Collisions;
 using Delta.Utilities.Helpers;

@@ -1,7 +1,6 @@
 using BralaVan;
 using BralaVan.Dynamic;
 using Delta.InputSystem;
-using Delta.Rendering.Graphics;
 using Delta.Utilities.Helpers;
 
 namespace Delta.Rendering.Cameras

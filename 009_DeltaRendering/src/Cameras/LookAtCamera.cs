@@ -1,5 +1,4 @@
 using BralaVan;
-using BralaVan.Extensions;
 using Delta.InputSystem;
 using Delta.InputSystem.Buttons;
 using Delta.InputSystem.Devices;
@@ -103,7 +102,9 @@ namespace Delta.Rendering.Cameras
 			// While locked, input is ignored, but the matrices are still updated through
 			// base.InternalRun.
 			if (!IsLocked) {
-				shiftPressed = Input.Keyboard.GetState(KeyboardButton.ControlKey) == InputState.On;
+				shiftPressed = Input.Keyboard.GetState(KeyboardButton.LeftShift) == InputState.On ||
+					Input.Keyboard.GetState(KeyboardButton.RightShift) == InputState.On;
+				ctrlPressed = Input.Keyboard.GetState(KeyboardButton.ControlKey) == InputState.On;
 
 				if (Input.ActiveDevice == DeviceType.Mouse || Input.ActiveDevice == DeviceType.Pointer) {
 					UpdateMouseInput();

@@ -1,11 +1,9 @@
 using System;
 using Delta.ContentSystem.Graphics;
 using BralaVan;
-using BralaVan.Extensions;
 using Delta.InputSystem;
 using Delta.InputSystem.Buttons;
 using Delta.InputSystem.Data;
-using Delta.Rendering.GUI;
 using Delta.Utilities.Datatypes;
 using Delta.Utilities.Helpers;
 
@@ -103,6 +101,21 @@ namespace Delta.Rendering.Cameras
 			SpeedScaler = 1f;
 			PathStartTime = 0f;
 			PathEndTime = 0f;
+		}
+
+		/// <summary>
+		/// Plays the given path (for example a level's camera path) with the default field of
+		/// view.
+		/// </summary>
+		public PathCamera(Matrix[] setPath) : base(DefaultLookAtCamPosition, DefaultTargetPosition)
+		{
+			pathByMatrices = setPath ?? new Matrix[]{};
+			SpeedScaler = 1f;
+			if (pathByMatrices.Length < 1) {
+				Log.Warning("There is no camera path. We can't move any path with at least 1 matrix.");
+				UpdateViewMatrix();
+				UpdateScreenProperties();
+			}
 		}
 
 		#endregion
@@ -222,7 +235,7 @@ namespace Delta.Rendering.Cameras
 
 		#region Constructors
 
-		public GameCamera(Matrix[] setPath) : base("fixme")
+		public GameCamera(Matrix[] setPath) : base(setPath)
 		{
 			AlwaysNeedsUpdate = true;
 			// Constructing the FreeCamera makes it current, so Activate is needed to take the

@@ -41,5 +41,13 @@ namespace Delta.Rendering.Enums
         ///The dynamic layer.
         ///</summary>
         Dynamic,
+        ///<summary>
+        ///The layer of the user interface and its texts, the text layer's other name.
+        ///</summary>
+        GUI = Text,
+        ///<summary>
+        ///Clipped user interface drawing, the dynamic layer's other name.
+        ///</summary>
+        GUIRoundedDynamic = Dynamic,
     }
 }

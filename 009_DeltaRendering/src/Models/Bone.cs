@@ -1,9 +1,6 @@
 using Delta.ContentSystem.Graphics;
 using Delta.Utilities.Datatypes;
 using Delta.Utilities.Datatypes.Collisions;
-using Delta.Utilities.Datatypes.Computing;
-using Delta.Utilities.Datatypes.Physics;
-using CollisionInfo=Delta.Utilities.Datatypes.Physics.CollisionInfo;
 using Rectangle=Delta.Utilities.Datatypes.Rectangle;
 
 namespace Delta.Rendering.Models

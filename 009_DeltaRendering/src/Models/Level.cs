@@ -10,7 +10,6 @@ using Delta.Rendering.Cameras;
 using Delta.Rendering.Enums;
 using Delta.Utilities.Datatypes;
 using Delta.Utilities.Datatypes.Collisions;
-using Delta.Utilities.Datatypes.Computing;
 using Rectangle = Delta.Utilities.Datatypes.Rectangle;
 
 namespace Delta.Rendering.Models

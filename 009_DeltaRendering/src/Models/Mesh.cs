@@ -6,7 +6,6 @@ using Delta.Rendering.Basics.Materials;
 using Delta.Rendering.Cameras;
 using Delta.Rendering.Enums;
 using Delta.Utilities.Datatypes;
-using Delta.Utilities.Datatypes.Computing;
 using Delta.Utilities.Helpers.CacheHelper;
 using Rectangle = Delta.Utilities.Datatypes.Rectangle;
 
@@ -280,11 +279,10 @@ namespace Delta.Rendering.Models
             {
                 Matrix drawTransformation = customDrawTransformation;
                 drawTransformation.Translation += PositionOffset;
-                // The queued call stores the transform without PositionOffset, so DrawWithPass
-                // draws it without the offset.
+                // The queued call stores the transform with PositionOffset, as a direct draw uses it.
                 if (IsGatherMode)
                 {
-                    MeshDrawCall drawCall = new MeshDrawCall(this, customDrawTransformation, customDrawMaterial);
+                    MeshDrawCall drawCall = new MeshDrawCall(this, drawTransformation, customDrawMaterial);
                     DrawCallList.Enqueue(drawCall);
                     return;
                 }
@@ -317,7 +315,7 @@ namespace Delta.Rendering.Models
                 drawTransformation.Translation += PositionOffset;
                 if (IsGatherMode)
                 {
-                    MeshDrawCall drawCall = new MeshDrawCall(this, customDrawTransformation, finalBoneMatrices, blendColor, emissiveColor);
+                    MeshDrawCall drawCall = new MeshDrawCall(this, drawTransformation, finalBoneMatrices, blendColor, emissiveColor);
                     DrawCallList.Enqueue(drawCall);
                 }
                 else

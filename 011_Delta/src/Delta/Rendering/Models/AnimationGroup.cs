@@ -199,6 +199,7 @@ namespace Delta.Rendering.Models
             {
                 Log.Warning("Max probability below 100% from animation group " + groupName);
             }
+            maxProbability = tempMaxProb;
         }
 
         /// <summary>
@@ -244,6 +245,7 @@ namespace Delta.Rendering.Models
             {
                 Log.Warning("Max probability below 100% from animation group " + groupName);
             }
+            maxProbability = tempMaxProb;
         }
         #endregion
 
@@ -286,8 +288,7 @@ namespace Delta.Rendering.Models
                     tempCurrentId = currentAnimationId;
                     break;
                 case AnimationPlayType.Random:
-                    // Picks an index weighted by randomFactors against maxProbability, which is
-                    // only set when loading from XML.
+                    // Picks an index weighted by randomFactors against maxProbability, their sum.
                     currentAnimationId = RandomHelper.GetProbabilityIndex(randomFactors, maxProbability);
                     tempCurrentId = currentAnimationId;
                     break;

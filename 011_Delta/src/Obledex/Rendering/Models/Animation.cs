@@ -48,7 +48,7 @@ namespace Delta.Rendering.Models {
 			
 
 			//play animation 0.
-			activeAnimations.animation = new AnimationData(0,frameData[0].Length,true);
+			activeAnimations.animation = new AnimationData(0,frameData.Length,true);
 			activeAnimations.blendingAnimation = null;
 			activeAnimations.blendingTime = 0f;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Delta.ContentSystem;
 using Delta.ContentSystem.Graphics;
+using ShaderFeatures = Delta.ContentSystem.Graphics.ShaderFeatures;
 using Delta.ContentSystem.Xml;
 using BralaVan;
 using Delta.Utilities.Datatypes;
@@ -519,8 +520,7 @@ namespace Delta.Rendering.Basics.Fonts
         /// <returns>Returns the amount of kerning between chLeft and chRight.</returns>
         private int CalcKern(char chLeft, char chRight)
         {
-            // Missing pairs give 0; lastChar is never changed in Write, so lookups always use '\0'
-            // as the left character.
+            // Missing pairs give 0; at the start of a line the left character is '\0'.
             if (kernDictionary.ContainsKey(chLeft))
             {
                 Dictionary<char, int> dict = kernDictionary[chLeft];
@@ -699,6 +699,7 @@ namespace Delta.Rendering.Basics.Fonts
                     start.X = rect.X;
                     start.Y = start.Y + LineHeight;
                     pointerMove = 0;
+                    lastChar = '\0';
                 }
                 else if (character >= 32)
                 {
@@ -771,6 +772,8 @@ namespace Delta.Rendering.Basics.Fonts
                             pointerMove += g.AdvanceWidthPixels * 0.5f;
                         else
                             pointerMove += g.AdvanceWidthPixels;
+
+                        lastChar = character;
                     }
                 }
             }

@@ -1,5 +1,6 @@
 using System;
 using Delta.ContentSystem.Graphics;
+using ShaderFeatures = Delta.ContentSystem.Graphics.ShaderFeatures;
 using Delta.Utilities.Datatypes;
 using Delta.Rendering;
 using Delta.Rendering.Enums;

@@ -1,4 +1,5 @@
 using Delta.ContentSystem.Graphics;
+using ShaderFeatures = Delta.ContentSystem.Graphics.ShaderFeatures;
 using Delta.Utilities.Datatypes;
 using Delta.Rendering;
 using Delta.Rendering.Enums;
@@ -33,9 +34,9 @@ namespace Delta.Rendering.Basics.Materials
         public void DrawPlane(Vector position3D, Size size, float rotation)
         {
             // This changes billboardMode permanently, so later Draw calls also render in plane
-            // mode. The rotation argument is ignored, and 0 is passed instead.
+            // mode.
             billboardMode = BillboardMode.None | BillboardMode.Position | BillboardMode.Scale;
-            cachedMaterialLayer.Add(this, position3D, size, 0, Vector.Zero);
+            cachedMaterialLayer.Add(this, position3D, size, rotation, Vector.Zero);
         }
     }
 }
