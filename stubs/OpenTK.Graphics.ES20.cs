@@ -17,7 +17,12 @@ namespace OpenTK.Graphics.ES20
     public enum All
     {
         NoError = 0,
+        Zero = 0,
         Lines = 0x0001,
+        One = 0x0001,
+        SrcAlpha = 0x0302,
+        OneMinusSrcAlpha = 0x0303,
+        DstColor = 0x0306,
         Triangles = 0x0004,
         InvalidEnum = 0x0500,
         InvalidValue = 0x0501,
@@ -25,6 +30,7 @@ namespace OpenTK.Graphics.ES20
         OutOfMemory = 0x0505,
         InvalidFramebufferOperation = 0x0506,
         DepthTest = 0x0B71,
+        Blend = 0x0BE2,
         UnpackAlignment = 0x0CF5,
         Texture2D = 0x0DE1,
         Byte = 0x1400,
@@ -51,6 +57,9 @@ namespace OpenTK.Graphics.ES20
         CompressedRgbaS3tcDxt1Ext = 0x83F1,
         CompressedRgbaS3tcDxt3Angle = 0x83F2,
         CompressedRgbaS3tcDxt5Angle = 0x83F3,
+        FuncAdd = 0x8006,
+        MaxExt = 0x8008,
+        FuncReverseSubtract = 0x800B,
         Texture0 = 0x84C0,
         AtcRgbaInterpolatedAlphaAmd = 0x87EE,
         ArrayBuffer = 0x8892,
@@ -254,6 +263,16 @@ namespace OpenTK.Graphics.ES20
         public static void DepthMask(bool flag)
         {
             glDepthMask((byte)(flag ? 1 : 0));
+        }
+
+        public static void BlendFunc(All sfactor, All dfactor)
+        {
+            glBlendFunc((int)sfactor, (int)dfactor);
+        }
+
+        public static void BlendEquation(All mode)
+        {
+            glBlendEquation((int)mode);
         }
 
         /// <summary>
@@ -563,6 +582,12 @@ namespace OpenTK.Graphics.ES20
 
         [DllImport(Library)]
         private static extern void glDepthMask(byte flag);
+
+        [DllImport(Library)]
+        private static extern void glBlendFunc(int sfactor, int dfactor);
+
+        [DllImport(Library)]
+        private static extern void glBlendEquation(int mode);
 
         [DllImport(Library)]
         private static extern int glGetError();

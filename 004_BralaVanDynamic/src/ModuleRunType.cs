@@ -7,6 +7,11 @@ namespace BralaVan.Dynamic
     {
         Tick,
         Render,
-        None
+        None,
+        /// <summary>
+        /// Tick under the name the CommandManager uses: it turns the input of the tick into
+        /// commands after Input ran and before the game's code and the scenes use them.
+        /// </summary>
+        ARM = Tick
     }
 }

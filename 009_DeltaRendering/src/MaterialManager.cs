@@ -1163,6 +1163,10 @@ namespace Delta.Rendering
 
 								shader.ApplyUniforms();
 								unit.Geometry.Render( shader );
+
+								// A quad batch is drawn once; the next frame's draws fill it again.
+								if ( unit.Geometry.Data.IsStatic == false )
+									unit.Geometry.Data.ResetUsedVerticesAndIndices();
 							}
 
 							atlasList.RenderGeometriesUsed = 0;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using BralaVan.Dynamic;
 using Delta.ContentSystem.Graphics;
+using Delta.Utilities.Datatypes;
 
 namespace Delta.Graphics
 {
@@ -26,12 +27,21 @@ namespace Delta.Graphics
 		/// HasDataChanged is set.
 		/// </summary>
 		public GeometryData Data { get; private set; }
+
+		/// <summary>
+		/// The matrix of each bone of the data as the geometry is posed: the bind pose (identity
+		/// matrices) until an animation sets them.
+		/// </summary>
+		public Matrix[] FinalBoneMatrices;
 		#endregion
 
 		#region Constructor
 		protected Geometry(GeometryData setData)
 		{
 			Data = setData;
+			FinalBoneMatrices = new Matrix[setData.Bones.Length];
+			for (int bone = 0; bone < FinalBoneMatrices.Length; bone++)
+				FinalBoneMatrices[bone] = Matrix.Identity;
 			AllGeometries.Add(this);
 		}
 		#endregion
@@ -55,6 +65,12 @@ namespace Delta.Graphics
 		/// Releases the native vertex and index buffers; the next Render creates them again.
 		/// </summary>
 		public abstract void Dispose();
+
+		/// <summary>
+		/// Forgets the native buffers without releasing them (their device is gone); the next
+		/// Render creates them again.
+		/// </summary>
+		public abstract void InvalidateNative();
 
 		public override string ToString()
 		{

@@ -1,6 +1,7 @@
 using BralaVan;
 using BralaVan.Dynamic;
 using Delta.Utilities.Datatypes;
+using Delta.Utilities.Datatypes.Graphics;
 
 namespace Delta.Graphics
 {
@@ -21,6 +22,7 @@ namespace Delta.Graphics
 		private static bool depthWrite = true;
 		private static bool useDepthBuffer;
 		private static bool textureFiltering = true;
+		private static BlendMode activeBlendMode = BlendMode.Mix;
 
 		/// <summary>
 		/// Set when the device lost its state (at the start and after DeviceReset), so the next
@@ -69,6 +71,21 @@ namespace Delta.Graphics
 		/// Whether textures loaded from now on are filtered linearly (true) or show their nearest
 		/// pixel (false); stays as the platform could switch it.
 		/// </summary>
+		/// <summary>
+		/// How what is drawn from now on is combined with what the screen shows (one of the six
+		/// material blend modes, Mix to Multiply).
+		/// </summary>
+		public static BlendMode ActiveBlendMode
+		{
+			get { return activeBlendMode; }
+			set
+			{
+				activeBlendMode = value;
+				if (current != null)
+					current.SetBlendMode(value);
+			}
+		}
+
 		public static bool TextureFiltering
 		{
 			get { return textureFiltering; }
@@ -99,6 +116,8 @@ namespace Delta.Graphics
 		protected abstract void SwitchDepthWrite(bool switchToOn);
 
 		protected abstract void SetViewportSize(int width, int height);
+
+		protected abstract void SetBlendMode(BlendMode blendMode);
 
 		protected abstract void Clear(Color clearColor, bool clearDepthBuffer);
 

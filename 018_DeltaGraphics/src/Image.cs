@@ -3,6 +3,7 @@ using BralaVan.Dynamic;
 using Delta.ContentSystem;
 using Delta.ContentSystem.Graphics;
 using Delta.Utilities.Datatypes;
+using Delta.Utilities.Datatypes.Graphics;
 
 namespace Delta.Graphics
 {
@@ -46,6 +47,28 @@ namespace Delta.Graphics
 		public Size PixelSize
 		{
 			get { return data.PixelSize; }
+		}
+
+		/// <summary>
+		/// How the image is blended, from its data (Default when it says nothing).
+		/// </summary>
+		public BlendMode BlendMode
+		{
+			get { return data.BlendMode; }
+		}
+
+		/// <summary>
+		/// Frames of the image's animation (0 for a still image) and their speed in frames per
+		/// second.
+		/// </summary>
+		public int AnimationFrameCount
+		{
+			get { return data.AnimationFrames; }
+		}
+
+		public float AnimationSpeed
+		{
+			get { return data.AnimationSpeed; }
 		}
 		#endregion
 

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using BralaVan;
 using BralaVan.Dynamic;
 using Delta.ContentSystem;
 using Delta.ContentSystem.Graphics;
 using Delta.ContentSystem.Graphics.ShaderFeatures;
+using Delta.ContentSystem.Graphics.Vertices;
 using Delta.Utilities.Datatypes;
 using Delta.Utilities.Helpers;
 
@@ -56,6 +58,37 @@ namespace Delta.Graphics
 			: base(setShaderData.Name, ContentType.Shader, false)
 		{
 			data = setShaderData;
+			// A shader found by its features has no content entry of its own (its shader content
+			// has it), so none is looked up (which would list a fallback entry without a file):
+			// it is built from its shader content's code.
+			if (string.IsNullOrEmpty(Name))
+				base.data = new ContentData(Name, ContentType.Shader, "English", "", Application.ProjectName, false, 0,
+					DateTime.Now);
+		}
+		#endregion
+
+		#region Properties
+		/// <summary>
+		/// The vertex layout the shader takes, from its content; geometry drawn with it is built
+		/// in it.
+		/// </summary>
+		public VertexFormat VertexFormat
+		{
+			get { return data.VertexFormat; }
+		}
+
+		/// <summary>
+		/// Whether the shader draws in 2D (its vertices have 2D positions, in quadratic screen
+		/// space).
+		/// </summary>
+		public bool Is2D
+		{
+			get { return VertexFormat.GetElementIndex(VertexElementType.Position2D) >= 0; }
+		}
+
+		public bool IsAlphaTest
+		{
+			get { return data.UseAlphaTest; }
 		}
 		#endregion
 
@@ -85,6 +118,43 @@ namespace Delta.Graphics
 		public void SetUniformValue(ShaderUniformNames name, object value)
 		{
 			uniformValues[name] = value;
+		}
+
+		/// <summary>
+		/// 2D drawing: WorldViewProjection maps quadratic screen space (Screen.Area, y down) onto
+		/// the screen.
+		/// </summary>
+		public void Set2DRenderMatrix()
+		{
+			Rectangle area = Screen.Area;
+			SetUniformValue(ShaderUniformNames.WorldViewProjection,
+				Matrix.CreateOrthographic(area.Left, area.Right, area.Bottom, area.Top, -1, 1));
+		}
+
+		/// <summary>
+		/// 3D drawing at world (through the camera's Screen.ViewProjection3D), with the bone
+		/// matrices of a skinned mesh and its colors: the blend color as diffuse color, the
+		/// emissive one as ambient color (PreciseColor.Unused and null for none).
+		/// </summary>
+		public void Set3DRenderMatrix(ref Matrix world, Matrix[] boneMatrices, PreciseColor blendColor,
+			PreciseColor emissiveColor)
+		{
+			Matrix worldViewProjection = Matrix.Identity;
+			Matrix.Multiply(ref world, ref Screen.ViewProjection3D, ref worldViewProjection);
+			SetUniformValue(ShaderUniformNames.WorldViewProjection, worldViewProjection);
+			SetUniformValue(ShaderUniformNames.World, world);
+			SetUniformValue(ShaderUniformNames.BoneMatrices, boneMatrices);
+			SetUniformValue(ShaderUniformNames.DiffuseColor, blendColor.Equals(PreciseColor.Unused) ? null : (object)blendColor);
+			SetUniformValue(ShaderUniformNames.AmbientColor,
+				emissiveColor.Equals(PreciseColor.Unused) ? null : (object)emissiveColor);
+		}
+
+		/// <summary>
+		/// Builds the shader again from its content (after the device lost it).
+		/// </summary>
+		public void Reload()
+		{
+			ForceLoad();
 		}
 
 		/// <summary>

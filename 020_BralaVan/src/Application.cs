@@ -87,6 +87,9 @@ namespace BralaVan
 			Factory.Create<Delta.ContentSystem.ContentManager>();
 			Factory.Create<Delta.Graphics.Graphic>();
 			Factory.Create<Delta.InputSystem.Input>();
+			Factory.Create<Delta.Rendering.MaterialManager>();
+			Factory.Create<Delta.Rendering.Basics.Drawing.DrawManager>();
+			Factory.Create<Delta.UserInterface.Manager.UI>();
 		}
 
 		/// <summary>

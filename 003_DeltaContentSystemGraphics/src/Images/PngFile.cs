@@ -19,7 +19,9 @@ namespace Delta.ContentSystem.Graphics.Images
             {
                 throw new FileNotFoundException("Unable to get RGBA image data because image " + relativeContentPath + " does not exist!");
 			}
-			var btm = BitmapFactory.DecodeStream(Helpers.FileHelper.Open(fullPath, FileMode.Open, !absolutePath));
+			Bitmap btm;
+			using (Stream stream = Helpers.FileHelper.Open(fullPath, FileMode.Open, !absolutePath))
+				btm = BitmapFactory.DecodeStream(stream);
 			if(resize) {
 				// resize forces a 128x128 size, whatever the aspect ratio of the source.
 				btm = Bitmap.CreateScaledBitmap (btm, 128, 128, true);

@@ -349,32 +349,6 @@ namespace Delta.UserInterface.Commands
                     currentCommands.Add(leftStickButton);
                 }
 
-                // These D-pad checks run again, so each D-pad release sends a second command
-                // without a direction, after the face and shoulder buttons.
-                if (gamepad.GetState(GamePadButton.Dpad_Left) == Delta.InputSystem.InputState.Released)
-                {
-                    InputCommand leftStickButton = new InputCommand(gamepad, GamePadButton.Dpad_Left, InputState.GamePadReleased);
-                    currentCommands.Add(leftStickButton);
-                }
-
-                if (gamepad.GetState(GamePadButton.Dpad_Right) == Delta.InputSystem.InputState.Released)
-                {
-                    InputCommand rightStickButton = new InputCommand(gamepad, GamePadButton.Dpad_Right, InputState.GamePadReleased);
-                    currentCommands.Add(rightStickButton);
-                }
-
-                if (gamepad.GetState(GamePadButton.Dpad_Up) == Delta.InputSystem.InputState.Released)
-                {
-                    InputCommand leftStickButton = new InputCommand(gamepad, GamePadButton.Dpad_Up, InputState.GamePadReleased);
-                    currentCommands.Add(leftStickButton);
-                }
-
-                if (gamepad.GetState(GamePadButton.Dpad_Down) == Delta.InputSystem.InputState.Released)
-                {
-                    InputCommand rightStickButton = new InputCommand(gamepad, GamePadButton.Dpad_Down, InputState.GamePadReleased);
-                    currentCommands.Add(rightStickButton);
-                }
-
                 if (gamepad.GetState(GamePadButton.Start) == Delta.InputSystem.InputState.Released)
                 {
                     InputCommand leftStickButton = new InputCommand(gamepad, GamePadButton.Start, InputState.GamePadReleased);

@@ -55,6 +55,10 @@ namespace Delta.UserInterface.Commands
 		/// <summary>
 		/// Use gamepad to press.
 		/// </summary>
-		GamePadPressed
+		GamePadPressed,
+		/// <summary>
+		/// The hover state: the pointer moves without a press, as Move.
+		/// </summary>
+		None = Move
 	}
 }

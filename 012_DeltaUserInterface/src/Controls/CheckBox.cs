@@ -274,9 +274,7 @@ namespace Delta.UserInterface.Controls
                 CheckboxButton.RemoveAllEventHandlers();
                 CheckboxButton.Released += Clicked;
 
-                // The label is looked up as "CheckboxLabel", while the constructor names it
-                // "CheckBoxLabel"; only a child saved under the first spelling is found.
-                CheckboxLabel = GetChild<Label>("CheckboxLabel");
+                CheckboxLabel = GetChild<Label>("CheckBoxLabel");
             }
         }
 

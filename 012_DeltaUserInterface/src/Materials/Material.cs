@@ -345,13 +345,12 @@ namespace Delta.UserInterface.Materials
 
 
 		/// <summary>
-		/// Attributes are only written in editor mode; other modes store just the node itself.
+		/// The attributes are written in every mode, as LoadFromXml reads them in every mode.
 		/// </summary>
 		public XmlNode SaveToXml(XmlNode parentNode, XmlInfo info)
 		{
 			XmlNode possibleNode = info.SaveToXml<Material>(parentNode, Keyword, this);
 
-			if (info.Mode == LoadSaveMode.Editor)
 			{
 				possibleNode.AddAttribute(NameProperty, Name);
 				possibleNode.AddAttribute(BlendColorProperty, BlendColor.ToString());

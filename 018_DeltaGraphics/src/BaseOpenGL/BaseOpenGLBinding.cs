@@ -13,6 +13,7 @@ namespace Delta.Graphics.BaseOpenGL
 		/// </summary>
 		public readonly string Name;
 		public abstract void SetDepthTest(bool enable);
+		public abstract void SetBlendMode(BlendMode blendMode);
 		public abstract void Viewport(int x, int y, int width, int height);
 		public abstract void SetClearColor(float r, float g, float b, float a);
 		public abstract void Clear(bool clearColorBuffer, bool clearDepthBuffer);

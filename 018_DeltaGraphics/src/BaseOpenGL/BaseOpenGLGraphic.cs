@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using BralaVan;
 using Delta.Utilities.Datatypes;
+using Delta.Utilities.Datatypes.Graphics;
 using Delta.Utilities.Helpers;
 using OpenTK.Graphics;
 
@@ -93,6 +94,11 @@ namespace Delta.Graphics.BaseOpenGL
 		protected override void SwitchDepthBuffer(bool switchToOn)
 		{
 			BaseGL.Binding.SetDepthTest(switchToOn);
+		}
+
+		protected override void SetBlendMode(BlendMode blendMode)
+		{
+			BaseGL.Binding.SetBlendMode(blendMode);
 		}
 
 		protected override void SetViewportSize(int width, int height)

@@ -26,6 +26,29 @@ namespace Delta.Graphics.OpenGLES20
 				GL.Disable(All.DepthTest);
 		}
 
+		/// <summary>
+		/// Solid draws without blending; the others blend the source by its alpha into the
+		/// screen (Mix), onto it (Add), off it (Subtract), take the larger of both (Max) or
+		/// multiply both (Multiply).
+		/// </summary>
+		public override void SetBlendMode(BlendMode blendMode)
+		{
+			if (blendMode == BlendMode.Solid)
+			{
+				GL.Disable(All.Blend);
+				return;
+			}
+			GL.Enable(All.Blend);
+			GL.BlendEquation(blendMode == BlendMode.Subtract ? All.FuncReverseSubtract :
+				blendMode == BlendMode.Max ? All.MaxExt : All.FuncAdd);
+			if (blendMode == BlendMode.Multiply)
+				GL.BlendFunc(All.DstColor, All.Zero);
+			else if (blendMode == BlendMode.Max)
+				GL.BlendFunc(All.One, All.One);
+			else
+				GL.BlendFunc(All.SrcAlpha, blendMode == BlendMode.Mix ? All.OneMinusSrcAlpha : All.One);
+		}
+
 		public override void Viewport(int x, int y, int width, int height)
 		{
 			GL.Viewport(x, y, width, height);

@@ -102,6 +102,12 @@ namespace Delta.Graphics.OpenGLES20
 			GL.VertexAttribPointer(location, components, type, normalized, stride, new IntPtr(element.Offset));
 		}
 
+		public override void InvalidateNative()
+		{
+			vertexBufferId = -1;
+			indexBufferId = -1;
+		}
+
 		/// <summary>
 		/// Deletes the buffers; the next Render creates and fills them again.
 		/// </summary>

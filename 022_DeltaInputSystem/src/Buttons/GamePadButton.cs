@@ -2,8 +2,8 @@ namespace Delta.InputSystem.Buttons
 {
 	/// <summary>
 	/// Gamepad buttons. The second spellings are the same buttons: Dpad_Left is DPadLeft, LS and
-	/// StickLeft are the click of the left stick, L2 and R2 the triggers, and Select is the Back
-	/// button (Select on some pads, Back on others).
+	/// RS the shoulder buttons, StickLeft the click of the left stick, L2 and R2 the triggers, and
+	/// Select is the Back button (Select on some pads, Back on others).
 	/// </summary>
 	public enum GamePadButton
 	{
@@ -32,9 +32,9 @@ namespace Delta.InputSystem.Buttons
 		Dpad_Down = DPadDown,
 		Dpad_Left = DPadLeft,
 		Dpad_Right = DPadRight,
-		LS = LeftStick,
+		LS = LeftShoulder,
 		StickLeft = LeftStick,
-		RS = RightStick,
+		RS = RightShoulder,
 		StickRight = RightStick,
 		L2 = LeftTrigger,
 		R2 = RightTrigger,

@@ -28,7 +28,7 @@ namespace Delta.Rendering.Basics.Drawing
 
 		#region Properties
 		/// <summary>
-		/// The draw manager, created (and run from then on each frame) when first used.
+		/// The draw manager the engine creates at start (and runs each frame).
 		/// </summary>
 		public static DrawManager Instance
 		{
