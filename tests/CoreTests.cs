@@ -1,9 +1,12 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using BralaVan;
 using BralaVan.Dynamic;
 using BralaVan.Dynamic.Impl;
 using Delta.Platforms.MonoDroid;
+using Delta.Utilities.Helpers;
 using Xunit;
 
 namespace Delta.Tests
@@ -71,6 +74,54 @@ namespace Delta.Tests
 			Assert.True(Settings.UseAdvancedShaderFeatures);
 			Settings.Debug.IsMusicEnabled = true;
 			Settings.Save();
+		}
+
+		[Fact]
+		public void PlatformPresetsDecideFormatsPathsAndGraphics()
+		{
+			PlatformConfiguration tegra = PlatformConfiguration.SoulCraftTechDemoAndroidTegra;
+			Assert.True(tegra.UseLinuxFilePaths && tegra.UseEsGraphics && tegra.UseDdsTextures && tegra.UseCompressedVertices);
+			Assert.False(tegra.UsePngTextures || tegra.UsePvrTextures || tegra.UseXnaGraphics);
+			Assert.True(PlatformConfiguration.SoulCraftAndroidPvr.UsePvrTextures);
+			Assert.True(PlatformConfiguration.SoulCraftTechDemoAndroidAti.UseAtcTextures);
+			Assert.True(PlatformConfiguration.SoulCraftAndroidEtc.UseEtcTextures);
+			Assert.True(PlatformConfiguration.SoulcraftAndroidPng.UsePngTextures);
+			Assert.False(PlatformConfiguration.SoulcraftAndroidPng.UsePvrTextures);
+			Assert.True(PlatformConfiguration.SoulCraftTechDemoiOSiPhone4.UsePvrTextures);
+			Assert.True(PlatformConfiguration.SoulCraftTechDemoWindowsXna.UseXnaGraphics);
+			PlatformConfiguration empty = PlatformConfiguration.Empty;
+			Assert.True(empty.UsePngTextures);
+			Assert.False(empty.UseLinuxFilePaths || empty.UseEsGraphics || empty.UseDdsTextures);
+			Assert.Contains("Platform=Android, AndroidTegra, Tablet, High", tegra.ToString());
+			Assert.Contains("DepthBuffer=BitDepth16, NonLinearZ", tegra.ToString());
+		}
+
+		[Fact]
+		public void FallbackListKeepsExistingEntriesFirstAndDropsRepeats()
+		{
+			var own = new ImplementingType("Delta.Graphics.OpenGLES20.OpenGLES20Image", "Delta.Graphics.OpenGLES20", 99);
+			var map = new Dictionary<string, List<ImplementingType>> { { "Image", new List<ImplementingType> { own } } };
+
+			AssemblyFallbackList.FillExtraAssemblyTypeMap(map);
+
+			Assert.Same(own, map["Image"][0]);
+			Assert.Single(map["Image"], type => type.ShortName == "OpenGLES20Image");
+			Assert.Equal(8, map["Image"].Count);
+			// The graphics backends and the shader generators share one list.
+			Assert.Equal(9, map["Shader"].Count);
+			Assert.Equal("Panel", map["BaseControl"].Single(type => type.TypeName.EndsWith(".Panel")).ShortName);
+			Assert.Equal("Time", new ImplementingType("Time", "BralaVan", 50).ShortName);
+			Assert.Equal("ImplementingType(BralaVan.Application, 10)", map["Application"][0].ToString());
+		}
+
+		[Fact]
+		public void DepthBufferFlagsAreLoggedAsTextAndNumber()
+		{
+			BralaVan.Dynamic.Tests.ToStringTest();
+
+			string[] history = Log.History;
+			Assert.Equal("StringValue : BitDepth16, NonLinearZ", history[history.Length - 2]);
+			Assert.Equal("IntegerValue: 5", history[history.Length - 1]);
 		}
 
 		[Fact]
