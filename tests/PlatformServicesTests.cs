@@ -367,6 +367,11 @@ namespace Delta.Tests
 		#endregion
 
 		#region Ads
+		private static void SetAdFree(bool isAdFree)
+		{
+			typeof(SoulcraftVersion).GetProperty("IsAdFree").SetValue(null, isAdFree);
+		}
+
 		[Fact]
 		public void BannerShowsHidesAndRefreshesUnlessTheBuildIsAdFree()
 		{
@@ -380,7 +385,8 @@ namespace Delta.Tests
 			Assert.Equal(1, banner.LoadRequestCount);
 			MonoDroidActivity.HideAd();
 			Assert.Equal(ViewStates.Invisible, MonoDroidActivity.AdMobViewLayout.Visibility);
-			SoulcraftVersion.IsAdFree = true;
+			// A paid build, which only the build itself (here the test) can make.
+			SetAdFree(true);
 			try
 			{
 				MonoDroidActivity.ShowAd();
@@ -390,7 +396,7 @@ namespace Delta.Tests
 			}
 			finally
 			{
-				SoulcraftVersion.IsAdFree = false;
+				SetAdFree(false);
 			}
 			int interstitialLoads = Android.Gms.Ads.Interstitial.InterstitialAd.LoadRequestCount;
 			AdMobInterstitialHelper.Show();

@@ -12,7 +12,7 @@ namespace Delta.SoulcraftVersionInfo
 		/// <summary>
 		/// Paid builds show no ads; this build is the free one.
 		/// </summary>
-		public static bool IsAdFree = false;
+		public static bool IsAdFree { get; private set; }
 	}
 
 	/// <summary>
