@@ -1,5 +1,6 @@
 using BralaVan.Dynamic;
 using Delta.Utilities.Datatypes;
+using Delta.Utilities.Helpers;
 
 namespace BralaVan
 {
@@ -47,14 +48,20 @@ namespace BralaVan
 		{
 			get
 			{
-				Size resolution = Settings.Resolution;
-				float longSide = resolution.Width > resolution.Height ? resolution.Width : resolution.Height;
+				float longSide = LongSide;
 				if (longSide <= 0)
 					return Rectangle.One;
-				float width = resolution.Width / longSide;
-				float height = resolution.Height / longSide;
-				return new Rectangle((1 - width) / 2, (1 - height) / 2, width, height);
+				Size area = Settings.Resolution / longSide;
+				return new Rectangle((1 - area.Width) / 2, (1 - area.Height) / 2, area.Width, area.Height);
 			}
+		}
+
+		/// <summary>
+		/// Pixels of the longer side of the resolution, which is 1 in quadratic space.
+		/// </summary>
+		private static float LongSide
+		{
+			get { return MathHelper.Max(Settings.Resolution.Width, Settings.Resolution.Height); }
 		}
 		#endregion
 
@@ -70,10 +77,7 @@ namespace BralaVan
 		/// </summary>
 		public static Point ToQuadraticSpace(Point pixelPosition)
 		{
-			Size resolution = Settings.Resolution;
-			float longSide = resolution.Width > resolution.Height ? resolution.Width : resolution.Height;
-			Rectangle area = Area;
-			return new Point(area.Left + pixelPosition.X / longSide, area.Top + pixelPosition.Y / longSide);
+			return Area.TopLeft + pixelPosition / LongSide;
 		}
 
 		/// <summary>
@@ -81,9 +85,7 @@ namespace BralaVan
 		/// </summary>
 		public static Size ToQuadraticSpace(Size pixelSize)
 		{
-			Size resolution = Settings.Resolution;
-			float longSide = resolution.Width > resolution.Height ? resolution.Width : resolution.Height;
-			return new Size(pixelSize.Width / longSide, pixelSize.Height / longSide);
+			return pixelSize / LongSide;
 		}
 		#endregion
 	}
