@@ -24,7 +24,7 @@ namespace Android.Graphics
 			B = (byte)(argb & 0xff);
 		}
 
-		public Color(int r, int g, int b) : this(255, r, g, b) { }
+		public Color(int r, int g, int b) : this(r, g, b, 255) { }
 
 		public Color(int r, int g, int b, int a)
 		{

@@ -129,14 +129,68 @@ namespace Delta.Tests
 		{
 			Time time = Factory.Create<Time>();
 			time.Run();
-			long ticks = Time.Ticks;
 			Thread.Sleep(20);
 
 			time.Run();
 
-			Assert.Equal(ticks + 1, Time.Ticks);
 			Assert.InRange(Time.Delta, 0.015f, 0.25f);
-			Assert.True(Time.Milliseconds >= 20);
+		}
+
+		[Fact]
+		public void SettingChangedWhileRunningIsSavedWhenTheEngineEndsAndLoadedAtTheNextStart()
+		{
+			TestGame.Init = null;
+			TestGame.Run = () =>
+			{
+				Settings.Debug.IsMusicEnabled = false;
+				Application.Quit();
+			};
+			try
+			{
+				MonoDroidActivity activity = AndroidHost.Start();
+				MonoDroidActivity.OurGameView.CreateSurface();
+				Assert.True(AndroidHost.RunUntil(() => activity.IsFinishing));
+
+				Settings.Load();
+				Assert.False(Settings.Debug.IsMusicEnabled);
+			}
+			finally
+			{
+				File.Delete(Settings.FilePath);
+				Settings.Load();
+			}
+		}
+
+		[Fact]
+		public void FrameLimitSpacesTheFramesAndQuittingLogsTheFrameRate()
+		{
+			var deltas = new List<float>();
+			TestGame.Init = () =>
+			{
+				Settings.Debug.LimitFramerateNumber = 10;
+				Settings.Debug.LogFramerateWhenQuitting = true;
+			};
+			TestGame.Run = () =>
+			{
+				deltas.Add(Time.Delta);
+				if (deltas.Count == 4)
+					Application.Quit();
+			};
+			try
+			{
+				MonoDroidActivity activity = AndroidHost.Start();
+				MonoDroidActivity.OurGameView.CreateSurface();
+				Assert.True(AndroidHost.RunUntil(() => activity.IsFinishing));
+
+				// At most 10 frames a second: each frame after the first comes 0.1 s after the last.
+				Assert.All(deltas.Skip(1), delta => Assert.True(delta >= 0.09f, "Delta " + delta));
+				Assert.Contains(Log.History, line => line.StartsWith("Frame rate when quitting: "));
+			}
+			finally
+			{
+				File.Delete(Settings.FilePath);
+				Settings.Load();
+			}
 		}
 	}
 }

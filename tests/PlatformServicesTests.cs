@@ -284,13 +284,13 @@ namespace Delta.Tests
 		{
 			string player = Guid.NewGuid().ToString();
 			var games = new GooglePlayService();
-			AndroidHost.Start();
-			games.UnlockAchievement("Progress_Butcher");
 			GoogleSignIn.TestAccount = new GoogleSignInAccount(player, "id-token", "Ann Player", "Ann", "ann@localhost");
 			try
 			{
 				MonoDroidActivity activity = AndroidHost.Start();
 				Assert.True(activity.IsSignedIn);
+				// Signed in, but nothing is sent before the session is opened.
+				games.UnlockAchievement("Progress_Butcher");
 				Assert.False(AchievementsClient.IsUnlocked(player, "CgkIoJ7JyKAFEAIQJA"));
 
 				activity.OpenGoogleSession();

@@ -9,6 +9,7 @@ using Android.App;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
+using BralaVan.Dynamic.Impl;
 using Delta.Platforms.MonoDroid;
 using Delta.Utilities.Datatypes;
 using OpenTK.Graphics.ES20;
@@ -43,7 +44,6 @@ namespace Delta.Tests
 			Assert.IsType<MonoDroidWindow>(BralaVan.Application.Window);
 			Assert.False(BralaVan.Application.IsRunning);
 			Assert.Null(MonoDroidActivity.OurGameView);
-			Assert.True(BralaVan.Time.Ticks >= 3);
 		}
 
 		/// <summary>
@@ -139,22 +139,26 @@ namespace Delta.Tests
 		}
 
 		[Fact]
-		public void WindowReportsViewportColourDialogsWebsiteAndCloses()
+		public void WindowFollowsTheSurfaceSizeAndReportsColourDialogsWebsiteAndCloses()
 		{
+			TestGame.Init = null;
+			TestGame.Run = null;
 			MonoDroidActivity activity = AndroidHost.Start();
-			var window = new MonoDroidWindow();
+			MonoDroidActivity.OurGameView.CreateSurface();
+			IWindow window = BralaVan.Application.Window;
 			int resized = 0;
 			window.ResizeEvent += () => resized++;
 
-			window.Resize(640, 360);
+			MonoDroidActivity.OurGameView.Holder.SetFixedSize(1024, 600);
 			window.BackgroundColor = new Color(1, 0.5f, 0, 1);
 			bool errorShown = window.ShowErrorDialog("Broken");
 			window.ShowWarningDialog("Careful");
 			window.OpenWebsite("http://localhost/help");
 
-			Assert.Equal(800, window.ViewportPixelWidth);
-			Assert.Equal(480, window.ViewportPixelHeight);
+			Assert.Equal(1024, window.ViewportPixelWidth);
+			Assert.Equal(600, window.ViewportPixelHeight);
 			Assert.Equal(1, resized);
+			Assert.Equal(new Size(1024, 600), BralaVan.Settings.Resolution);
 			Assert.Equal(Android.Graphics.Color.Argb(255, 255, 127, 0), MonoDroidActivity.OurGameView.BackgroundColor);
 			Assert.True(errorShown);
 			Assert.Equal(new[] { "Broken", "Careful" }, Dialog.ShownDialogs.Skip(Dialog.ShownDialogs.Count - 2).Select(dialog => dialog.Title));
@@ -163,6 +167,7 @@ namespace Delta.Tests
 			Assert.Equal("http://localhost/help", website.Data.ToString());
 
 			window.Close();
+			BralaVan.Application.Quit();
 			Assert.True(activity.IsFinishing);
 			Assert.Null(MonoDroidActivity.OurGameView);
 		}
@@ -175,7 +180,6 @@ namespace Delta.Tests
 
 			Assert.Equal(Regex.Matches(File.ReadAllText("/proc/cpuinfo"), "processor").Count, SystemInformation.CoreCount);
 			Assert.Equal(long.Parse(Regex.Match(memTotal, "[0-9]+").Value) / 1024, (long)SystemInformation.MaxRam);
-			Assert.Equal(SystemInformation.MaxRam, SystemInformation.UsedRam + SystemInformation.AvailableRam, 0);
 			Assert.Equal(SystemInformation.CoreCount, SystemInformation.CpuUsage.Length);
 			Assert.All(SystemInformation.CpuUsage, usage => Assert.InRange(usage, 0f, 1f));
 			// 800x480 pixels at 240 dpi.

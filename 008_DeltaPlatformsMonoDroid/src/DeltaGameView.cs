@@ -25,9 +25,9 @@ namespace Delta.Platforms.MonoDroid
 	{
 		#region Constants
 		/// <summary>
-		/// Frames are paced to at most 60 per second.
+		/// Frames are paced to at most 60 per second, or fewer where Settings.Debug limits them.
 		/// </summary>
-		private const int FrameMilliseconds = 1000 / 60;
+		private const double FrameSeconds = 1.0 / 60;
 		#endregion
 
 		#region Variables
@@ -68,6 +68,7 @@ namespace Delta.Platforms.MonoDroid
 
 		public void SurfaceChanged(ISurfaceHolder holder, Format format, int width, int height)
 		{
+			OnResize(width, height);
 		}
 
 		public void SurfaceDestroyed(ISurfaceHolder holder)
@@ -109,6 +110,13 @@ namespace Delta.Platforms.MonoDroid
 		}
 
 		/// <summary>
+		/// Called with the surface's size when it was created or has changed.
+		/// </summary>
+		protected virtual void OnResize(int width, int height)
+		{
+		}
+
+		/// <summary>
 		/// Called on the render thread for every frame.
 		/// </summary>
 		protected virtual void OnRenderFrame(FrameEventArgs e)
@@ -142,7 +150,9 @@ namespace Delta.Platforms.MonoDroid
 					double now = frameWatch.Elapsed.TotalSeconds;
 					OnRenderFrame(new FrameEventArgs(now - lastFrameSeconds));
 					lastFrameSeconds = now;
-					int rest = FrameMilliseconds - (int)((frameWatch.Elapsed.TotalSeconds - now) * 1000);
+					int limit = BralaVan.Settings.Debug.LimitFramerateNumber;
+					double frameSeconds = limit > 0 ? Math.Max(FrameSeconds, 1.0 / limit) : FrameSeconds;
+					int rest = (int)Math.Ceiling((frameSeconds - (frameWatch.Elapsed.TotalSeconds - now)) * 1000);
 					if (rest > 0)
 						Thread.Sleep(rest);
 				}

@@ -93,7 +93,7 @@ namespace Delta.Platforms.MonoDroid
 
         public static bool KillOnHomePress { get; set; }
 
-        public static Delta.Utilities.Datatypes.Size DisplaySize { get; private set; }
+        public static Delta.Utilities.Datatypes.Size DisplaySize { get; internal set; }
 
         // Which game clients to request; replaced together with the scopes by SetRequestedClients.
         protected int requestedClients = CLIENT_GAMES;

@@ -92,6 +92,21 @@ namespace Delta.Platforms.MonoDroid
 			}
 		}
 
+		protected override void OnResize(int width, int height)
+		{
+			// A surface of another size (a rotation, a new fixed size) becomes the resolution, as
+			// the activity's setup made the first one.
+			var size = new Size(width, height);
+			if (size == MonoDroidActivity.DisplaySize)
+				return;
+
+			MonoDroidActivity.DisplaySize = size;
+			Settings.Resolution = size;
+			BralaVan.Screen.CalculateAspectRatio();
+			if (Application.Window != null)
+				Application.Window.Resize(width, height);
+		}
+
 		protected override void OnRenderFrame(FrameEventArgs e)
 		{
 			// After the engine has quit, the next frame tears down the view and activity instead

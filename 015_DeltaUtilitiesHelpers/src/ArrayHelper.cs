@@ -408,7 +408,6 @@ namespace Delta.Utilities.Helpers
 			if (collectionToCheck != null)
 				return collectionToCheck.Count;
 			int counter = 0;
-			// Terrible but only solution to count items with Mono C# :(
 			foreach (T item in collection)
 				counter++;
 

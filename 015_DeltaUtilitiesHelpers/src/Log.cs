@@ -5,8 +5,7 @@ namespace Delta.Utilities.Helpers
 {
 	/// <summary>
 	/// Engine log: every line goes to the console and is kept in a short history, so a failure can
-	/// be looked up after the fact. LogHappened lets a platform or test see each line as it is
-	/// written.
+	/// be looked up after the fact.
 	/// </summary>
 	public static class Log
 	{
@@ -24,8 +23,6 @@ namespace Delta.Utilities.Helpers
 		/// Hardware details collected by the platform (shader model and so on).
 		/// </summary>
 		public static string ExtraHardwareInfo = "";
-
-		public static event Action<string> LogHappened;
 
 		private static readonly List<string> history = new List<string>();
 
@@ -73,10 +70,6 @@ namespace Delta.Utilities.Helpers
 				history.Add(line);
 			}
 			Console.WriteLine(line);
-			if (LogHappened != null)
-			{
-				LogHappened(line);
-			}
 		}
 	}
 }

@@ -7,8 +7,7 @@ using System.Text;
 namespace Delta.Utilities.Helpers
 {
 	/// <summary>
-	/// String helpers: splitting, writing lists of values as text, single characters and the small
-	/// CSV format used for tables stored in one XML attribute.
+	/// String helpers: splitting, writing lists of values as text and reading values from text.
 	/// </summary>
 	public static class StringHelper
 	{
@@ -17,13 +16,6 @@ namespace Delta.Utilities.Helpers
 		/// Separator WriteArrayData uses when none is given, e.g. "hi, there, whats, up".
 		/// </summary>
 		public const string DefaultArraySeparator = ", ";
-
-		/// <summary>
-		/// Field and row separators of the CSV text written by ToCSV and read by ArrayFromCSV.
-		/// </summary>
-		private const char CsvFieldSeparator = ',';
-		private const char CsvRowSeparator = '\n';
-		private const char CsvQuote = '"';
 		#endregion
 
 		#region Split
@@ -96,24 +88,6 @@ namespace Delta.Utilities.Helpers
 		}
 		#endregion
 
-		#region ToUpper and ToLower
-		/// <summary>
-		/// The upper case form of one character as a string, independent of the device language.
-		/// </summary>
-		public static string ToUpper(char character)
-		{
-			return char.ToUpperInvariant(character).ToString();
-		}
-
-		/// <summary>
-		/// The lower case form of one character as a string, independent of the device language.
-		/// </summary>
-		public static string ToLower(char character)
-		{
-			return char.ToLowerInvariant(character).ToString();
-		}
-		#endregion
-
 		#region Determine
 		/// <summary>
 		/// Turns text into a value of type T: enum members by name (ignoring case) or number,
@@ -146,85 +120,6 @@ namespace Delta.Utilities.Helpers
 			Log.Warning("Unable to determine " + type.Name + " from '" + text + "', using " +
 				default(T), false);
 			return default(T);
-		}
-		#endregion
-
-		#region CSV
-		/// <summary>
-		/// Writes a table as CSV text: fields separated by ",", rows by a line break. A field
-		/// holding a separator, a line break or a quote is quoted with its quotes doubled, so
-		/// ArrayFromCSV gives every field back as it was. Null gives an empty string.
-		/// </summary>
-		public static string ToCSV(this string[][] table)
-		{
-			if (table == null)
-				return "";
-			var text = new StringBuilder();
-			for (int row = 0; row < table.Length; row++)
-			{
-				if (row > 0)
-					text.Append(CsvRowSeparator);
-				string[] fields = table[row] ?? new string[0];
-				for (int index = 0; index < fields.Length; index++)
-				{
-					if (index > 0)
-						text.Append(CsvFieldSeparator);
-					string field = fields[index] ?? "";
-					if (field.IndexOfAny(new[] { CsvFieldSeparator, CsvRowSeparator, '\r', CsvQuote }) >= 0)
-						text.Append(CsvQuote).Append(field.Replace("\"", "\"\"")).Append(CsvQuote);
-					else
-						text.Append(field);
-				}
-			}
-			return text.ToString();
-		}
-
-		/// <summary>
-		/// Reads CSV text as written by ToCSV back into a table, one array of fields per row.
-		/// "\r\n" counts as one line break. With removeEmptyRows, rows without any text are left
-		/// out, so an empty string gives an empty table; otherwise every line is a row.
-		/// </summary>
-		public static string[][] ArrayFromCSV(this string csvText, bool removeEmptyRows)
-		{
-			var rows = new List<string[]>();
-			if (csvText == null)
-				return rows.ToArray();
-
-			var fields = new List<string>();
-			var field = new StringBuilder();
-			bool quoted = false;
-			for (int index = 0; index <= csvText.Length; index++)
-			{
-				bool atEnd = index == csvText.Length;
-				char c = atEnd ? CsvRowSeparator : csvText[index];
-				if (quoted && atEnd == false)
-				{
-					if (c != CsvQuote)
-						field.Append(c);
-					else if (index + 1 < csvText.Length && csvText[index + 1] == CsvQuote)
-						field.Append(csvText[++index]);
-					else
-						quoted = false;
-				}
-				else if (c == CsvQuote)
-					quoted = true;
-				else if (c == CsvFieldSeparator)
-				{
-					fields.Add(field.ToString());
-					field.Length = 0;
-				}
-				else if (c == CsvRowSeparator)
-				{
-					fields.Add(field.ToString());
-					field.Length = 0;
-					if (removeEmptyRows == false || fields.Count > 1 || fields[0].Length > 0)
-						rows.Add(fields.ToArray());
-					fields.Clear();
-				}
-				else if (c != '\r')
-					field.Append(c);
-			}
-			return rows.ToArray();
 		}
 		#endregion
 	}

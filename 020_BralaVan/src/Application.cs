@@ -129,11 +129,15 @@ namespace BralaVan
 		}
 
 		/// <summary>
-		/// Ends the engine at the next tick.
+		/// Ends the engine at the next tick; settings changed while it ran are saved.
 		/// </summary>
 		public static void Quit()
 		{
+			if (!quit && Settings.Debug.LogFramerateWhenQuitting)
+				Log.Info("Frame rate when quitting: " + Time.FramesPerSecond);
 			quit = true;
+			if (Settings.Debug.needsSave)
+				Settings.Save();
 		}
 
 		/// <summary>

@@ -99,6 +99,7 @@ namespace BralaVan
 		{
 			Debug = new DebugSettings();
 			Debug.ResetToDefaults();
+			Debug.needsSave = false;
 			IsUncreated = !File.Exists(FilePath);
 			if (IsUncreated)
 				return;
@@ -115,7 +116,6 @@ namespace BralaVan
 					UseAdvancedShaderFeatures = graphicsNode.GetAttributeAs("UseAdvancedShaderFeatures", false);
 					UseRealtimeShadow = graphicsNode.GetAttributeAs("UseRealtimeShadow", true);
 				}
-				Debug.needsSave = false;
 			}
 			catch (Exception ex)
 			{

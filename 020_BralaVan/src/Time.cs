@@ -51,9 +51,12 @@ namespace BralaVan
 		}
 
 		/// <summary>
-		/// Number of ticks run so far.
+		/// Frames per second, from the last tick's delta (0 before there is one).
 		/// </summary>
-		public static long Ticks { get; private set; }
+		public static float FramesPerSecond
+		{
+			get { return Delta > 0 ? 1 / Delta : 0; }
+		}
 		#endregion
 
 		#region Constructor
@@ -71,7 +74,6 @@ namespace BralaVan
 			if (Delta > MaxDelta)
 				Delta = MaxDelta;
 			lastTickMilliseconds = now;
-			Ticks++;
 		}
 		#endregion
 	}
