@@ -61,7 +61,8 @@ namespace Delta.Tests
 
 		/// <summary>
 		/// Writes the rendering content: shaders (with their vertex formats), the images, the
-		/// font (8x8 glyphs A and V, kerned by -2 both ways) and a camera path.
+		/// font (8x8 glyphs A, V and W; A and V kerned by -2 both ways, V before W by -3) and a camera
+		/// path.
 		/// </summary>
 		private static void WriteContent()
 		{
@@ -90,9 +91,11 @@ namespace Delta.Tests
 			WriteFile("Rendering/Font.xml", Encoding.UTF8.GetBytes(
 				"<Font LineHeight=\"8\">\n\t<Bitmap Filename=\"RenderingFontImage\" Width=\"16\" Height=\"8\" />\n" +
 				"\t<Glyphs>\n\t\t<Glyph char=\"A\" bitmap=\"0\" uv=\"0 0 8 8\" advanceWidth=\"8\" />\n" +
-				"\t\t<Glyph char=\"V\" bitmap=\"0\" uv=\"8 0 8 8\" advanceWidth=\"8\" />\n\t</Glyphs>\n" +
+				"\t\t<Glyph char=\"V\" bitmap=\"0\" uv=\"8 0 8 8\" advanceWidth=\"8\" />\n" +
+				"\t\t<Glyph char=\"W\" bitmap=\"0\" uv=\"8 0 8 8\" advanceWidth=\"8\" />\n\t</Glyphs>\n" +
 				"\t<Kernings>\n\t\t<Kerning first=\"A\" second=\"V\" distance=\"-2\" />\n" +
-				"\t\t<Kerning first=\"V\" second=\"A\" distance=\"-2\" />\n\t</Kernings>\n</Font>\n"));
+				"\t\t<Kerning first=\"V\" second=\"A\" distance=\"-2\" />\n" +
+				"\t\t<Kerning first=\"V\" second=\"W\" distance=\"-3\" />\n\t</Kernings>\n</Font>\n"));
 			var stream = new MemoryStream();
 			var cameraPath = new CameraData(null)
 			{
@@ -325,6 +328,44 @@ namespace Delta.Tests
 			Assert.Equal(new byte[] { 255, 0, 0 }, Pixel(screen, 400, 240));
 			Assert.Equal(Background, Pixel(screen, 390, 240));
 			Assert.Equal(Background, Pixel(screen, 400, 230));
+		}
+
+		[Fact]
+		public void PairWhoseRightGlyphStartsNoPairIsMeasuredAndDrawnKerned()
+		{
+			Font font = null;
+			float width = 0;
+			byte[] screen = RunFrames(() => font = new Font("RenderingFont", 16, FontStyle.Normal), frame =>
+			{
+				width = font.TextWidth("VW");
+				font.Write(new Point(0.5f, 0.5f), "VW", Color.Red);
+				return frame == 2;
+			});
+
+			// As "AV", with 3 pixels of kerning: the glyphs overlap and cover 393 to 406.
+			Assert.Equal(14.5f / 800, width, 5);
+			Assert.Equal(new byte[] { 255, 0, 0 }, Pixel(screen, 399, 240));
+			Assert.Equal(Background, Pixel(screen, 407, 240));
+		}
+
+		[Fact]
+		public void TextWithALineBreakMeasuresAsItsWidestLineAndCentresEachLine()
+		{
+			Font font = null;
+			float width = 0;
+			byte[] screen = RunFrames(() => font = new Font("RenderingFont", 16, FontStyle.Normal), frame =>
+			{
+				width = font.TextWidth("AV\nA");
+				font.Write(new Rectangle(0.4f, 0.45f, 0.2f, 0.1f), "A\nAV", Color.Red, 0, TextAlignmentType.Center);
+				return frame == 2;
+			});
+
+			Assert.Equal(15.5f / 800, width, 5);
+			// Centred on 400: "A" covers 396 to 403, "AV" 8 pixels below it 392 to 406.
+			Assert.Equal(new byte[] { 255, 0, 0 }, Pixel(screen, 402, 240));
+			Assert.Equal(Background, Pixel(screen, 394, 240));
+			Assert.Equal(new byte[] { 255, 0, 0 }, Pixel(screen, 393, 248));
+			Assert.Equal(new byte[] { 255, 0, 0 }, Pixel(screen, 406, 248));
 		}
 		#endregion
 
@@ -648,6 +689,25 @@ namespace Delta.Tests
 			// Blending from A (1, 0, 0) to B (0, 2, 0) over a second: on the way, not there yet.
 			Assert.Contains(blended, position => position.X > 0.5f && position.X < 1 &&
 				Math.Abs(position.X + position.Y / 2 - 1) < 0.0001f);
+		}
+
+		[Fact]
+		public void FirstUpdateAfterPlayAnimationWithoutBlendShowsTheNewClip()
+		{
+			var animation = new Animation(Keyframes());
+			Vector shown = Vector.Zero;
+			RunFrames(() => { }, frame =>
+			{
+				if (frame < 2)
+					return false;
+				// The default clip (rows 0 to 11, blend length 0) runs; B holds (0, 2, 0) all along.
+				animation.PlayAnimation(Clip("B", 5, 11, true, 0));
+				animation.Update();
+				shown = animation.CurrentBoneMatrices[0].Translation;
+				return true;
+			});
+
+			Assert.Equal(new Vector(0, 2, 0), shown);
 		}
 
 		[Fact]

@@ -168,8 +168,9 @@ namespace Delta.Rendering.Models {
 									currentBlendedAnimationBoneDatas[ i ] = CurrentBoneData[ boneIndex ];
 								}
 							} else {
-								// Once the blend time is used up the old clip is flagged finished
-								// and the loop below drops it from the blend count.
+								// Once the blend time is used up the old clip is flagged finished,
+								// the loop below drops it from the blend count and the new clip's
+								// pose is set after it, in this same update.
 								ad.Finished = true;
 							}
 						}
@@ -190,7 +191,8 @@ namespace Delta.Rendering.Models {
 					//subtract finished ones from the ones we need to process.
 					activeAnimations.NumberOfBlendTargets -= countFinishedBlendAnimations;
 					
-				} else {
+				}
+				if ( activeAnimations.NumberOfBlendTargets == 0 ) {
 				
 					for ( int i = 0; i < BodyPartBoneIndices.Length; i++ ) {
 						int boneIndex = BodyPartBoneIndices[ i ];

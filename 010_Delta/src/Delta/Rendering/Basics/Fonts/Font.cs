@@ -654,8 +654,12 @@ namespace Delta.Rendering.Basics.Fonts
 
             char lastChar = '\0'; // for further checks
 
-            // Half the text width, so centered text starts that far left of the rect center; it is
-            // rotated together with the pen direction.
+            // Each line of centered text is centered by its own width, so a text of several lines
+            // starts half its first line's width left of the rect center; the offset is rotated
+            // together with the pen direction.
+            string[] lines = text.Split('\n');
+            if (lines.Length > 1 && alignment == TextAlignmentType.Center)
+                textScreenWidth = TextWidth(lines[0]);
             Point startOffset = new Point(textScreenWidth / 2, 0);
             Point progression = new Point(1, 0); // texts are drawn from the pen, from left to right
 
@@ -687,6 +691,8 @@ namespace Delta.Rendering.Basics.Fonts
             progression *= (Point)sizeFactor;
 
             float pointerMove = 0f;
+            float widestLine = 0f;
+            int line = 0;
             bool isFirst = true;
 
             foreach (char character in text)
@@ -694,10 +700,11 @@ namespace Delta.Rendering.Basics.Fonts
                 // manual line break
                 if (character == '\n')
                 {
-                    // After a line break the pen returns to rect.X without the center offset, so
-                    // following lines of centered text start at the rect's left edge.
-                    start.X = rect.X;
+                    // After a line break the pen returns to rect.X, or for centered text to half
+                    // the next line's width left of the rect center.
+                    start.X = (alignment == TextAlignmentType.Center) ? rect.Center.X - TextWidth(lines[++line]) / 2 : rect.X;
                     start.Y = start.Y + LineHeight;
+                    widestLine = Math.Max(widestLine, pointerMove);
                     pointerMove = 0;
                     lastChar = '\0';
                 }
@@ -706,8 +713,8 @@ namespace Delta.Rendering.Basics.Fonts
                     Glyph g;
                     if (glyphDictionary.TryGetValue(character, out g))
                     {
-                        // apply kerning
-                        if (g.HasKernDistances)
+                        // apply kerning, looked up through the left-hand glyph of the pair
+                        if (lastChar != '\0' && glyphDictionary[lastChar].HasKernDistances)
                             pointerMove += CalcKern(lastChar, character);
 
                         // The left bearing is skipped for the first glyph, so the text starts
@@ -778,9 +785,9 @@ namespace Delta.Rendering.Basics.Fonts
                 }
             }
 
-            // Returns only the pen travel of the last line, converted to screen width; when render
+            // Returns the pen travel of the widest line, converted to screen width; when render
             // is false this is the measured width.
-            return (pointerMove * sizeFactor.Width);
+            return (Math.Max(widestLine, pointerMove) * sizeFactor.Width);
         }
 
         #endregion
