@@ -434,6 +434,29 @@ namespace Delta.Tests
 		}
 
 		[Fact]
+		public void HandlerAddedTwiceToReleasedRunsOncePerClick()
+		{
+			var button = new Button
+			{
+				Size = new Size(0.2f, 0.1f),
+				HorizontalAlignment = HorizontalAlignmentType.Center,
+				VerticalAlignment = VerticalAlignmentType.Center,
+			};
+			int releases = 0;
+			ControlEvent count = sender => releases++;
+			button.Released += count;
+			button.Released += count;
+			var scene = new Scene();
+			scene.Add(button);
+			StartProgram(scene);
+
+			Touch(MotionEventActions.Down, new Point(0.5f, 0.5f));
+			Touch(MotionEventActions.Up, new Point(0.5f, 0.5f));
+
+			Assert.Equal(1, releases);
+		}
+
+		[Fact]
 		public void HookConsumingButtonPressedSwallowsTheRelease()
 		{
 			var button = new Button { Identifier = "Buy" };
@@ -592,6 +615,29 @@ namespace Delta.Tests
 		}
 
 		[Fact]
+		public void ActiveTabButtonShowsItsHighlightAroundTheButtonsOwnMaterial()
+		{
+			var tab = new TabButton
+			{
+				Size = new Size(0.2f, 0.1f),
+				HorizontalAlignment = HorizontalAlignmentType.Center,
+				VerticalAlignment = VerticalAlignmentType.Center,
+				DefaultMaterial = new Material(Color.Red) { Margin = new Margin(0.02f, 0.02f, 0.02f, 0.02f) },
+				ActiveMaterial = new Material(Color.Green),
+			};
+			var scene = new Scene();
+			scene.Add(tab);
+			StartProgram(scene);
+
+			// Chosen once the button has been drawn, so the highlight's material is first used after
+			// the button's own.
+			tab.IsActive = true;
+			WaitFrames(3);
+			Assert.Equal(new byte[] { 0, 255, 0 }, PixelAt(new Point(0.41f, 0.46f)));
+			Assert.Equal(new byte[] { 255, 0, 0 }, PixelAt(new Point(0.5f, 0.5f)));
+		}
+
+		[Fact]
 		public void GridPanelAddContentFillsTheCellsRowByRowAndDropsWhatDoesNotFit()
 		{
 			var grid = new GridPanel { RowCount = 2, ColumnCount = 2 };
@@ -693,6 +739,20 @@ namespace Delta.Tests
 			Assert.Equal(2, loadedGrid.RowCount);
 			Assert.Equal(3, loadedGrid.ColumnCount);
 			Assert.Equal("Coin", loadedGrid.GetChild<Panel>("GridCell1x1").GetChild<Button>("Buy").DefaultMaterial.Name);
+		}
+
+		[Fact]
+		public void SceneXmlWhoseButtonHasNoMarginLoadsWithTheButtonsDefaultMargin()
+		{
+			XmlNode root = XmlNode.LoadSnippet("<UserInterface><Scene Type=\"Delta.UserInterface.Scenes.Scene\" " +
+				"Identifier=\"Menu\" Size=\"(1, 0.6)\" Margin=\"0 0 0 0\"><Children>" +
+				"<Button Type=\"Delta.UserInterface.Controls.Button\" Identifier=\"Buy\" Size=\"(0.2, 0.05)\" />" +
+				"</Children></Scene></UserInterface>");
+			var loaded = new Scene(true);
+
+			loaded.LoadFromXml(root.Children[0], new XmlInfo(root));
+
+			Assert.Equal(new Button().Margin, loaded.GetChild<Button>("Buy").Margin);
 		}
 		#endregion
 

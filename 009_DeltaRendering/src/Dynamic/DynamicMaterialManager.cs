@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Delta.Rendering.Basics.Materials;
 using Delta.Rendering.Enums;
 using Delta.Utilities.Datatypes;
@@ -7,14 +8,27 @@ namespace Delta.Rendering.Dynamic
 {
 	/// <summary>
 	/// Draws what the layer table cannot: the clipped user interface (RenderLayer.
-	/// GUIRoundedDynamic). Each quad is cut to its clip area, its UVs with it, and queued in lists
-	/// of its own, one for each blend mode; MaterialManager runs them after all layers, so they
-	/// show on top.
+	/// GUIRoundedDynamic). Each quad is cut to its clip area, its UVs with it, and queued in the
+	/// order of the draws; MaterialManager runs them after all layers, so they show on top, and
+	/// they are drawn in that order through lists of their own, one for each blend mode.
 	/// </summary>
 	public class DynamicMaterialManager
 	{
 		#region Variables
 		private readonly MaterialManager.MaterialLayer[] layers = new MaterialManager.MaterialLayer[6];
+		private readonly List<Quad> quads = new List<Quad>();
+
+		/// <summary>
+		/// One queued quad; the quads of a Material2D have no color.
+		/// </summary>
+		private struct Quad
+		{
+			public BaseMaterial Material;
+			public Rectangle Area;
+			public float Rotation;
+			public Color? Color;
+			public Rectangle Uv;
+		}
 		#endregion
 
 		#region Constructor
@@ -34,14 +48,15 @@ namespace Delta.Rendering.Dynamic
 			Rectangle uv)
 		{
 			if (Clip(ref area, clipArea, ref uv))
-				layers[(int)material.blendMode].Add(material, area, rotation, color, uv);
+				quads.Add(new Quad { Material = material, Area = area, Rotation = rotation, Color = color,
+					Uv = uv });
 		}
 
 		public void Add(Material2D material, Rectangle area, Rectangle clipArea)
 		{
 			Rectangle uv = material.diffuseMap.uv;
 			if (Clip(ref area, clipArea, ref uv))
-				layers[(int)material.blendMode].Add(material, area, uv);
+				quads.Add(new Quad { Material = material, Area = area, Uv = uv });
 		}
 
 		public void Add(Material2DColored material, Rectangle area, Rectangle clipArea, float rotation)
@@ -70,13 +85,23 @@ namespace Delta.Rendering.Dynamic
 		}
 
 		/// <summary>
-		/// Draws everything queued this frame.
+		/// Draws everything queued this frame in the order of the draws: quads in a row with one
+		/// material go into its blend mode's list together, which is drawn before the next row.
 		/// </summary>
 		public void Run()
 		{
-			foreach (MaterialManager.MaterialLayer layer in layers)
-				if (layer.renderListByShaderUsed > 0)
+			for (int index = 0; index < quads.Count; index++)
+			{
+				Quad quad = quads[index];
+				MaterialManager.MaterialLayer layer = layers[(int)quad.Material.blendMode];
+				if (quad.Color.HasValue)
+					layer.Add(quad.Material, quad.Area, quad.Rotation, quad.Color.Value, quad.Uv);
+				else
+					layer.Add(quad.Material, quad.Area, quad.Uv);
+				if (index + 1 == quads.Count || quads[index + 1].Material != quad.Material)
 					layer.Render();
+			}
+			quads.Clear();
 		}
 
 		/// <summary>

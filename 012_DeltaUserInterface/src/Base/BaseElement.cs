@@ -730,9 +730,13 @@ namespace Delta.UserInterface.Base
 		/// </summary>
 		public virtual void LoadFromXml(XmlNode node, XmlInfo info)
 		{
-			Identifier = node.GetAttribute(IdentifierProperty, false);
-			Size = Size.FromString(node.GetAttribute(SizeProperty, false));
-			Margin = Margin.Parse(node.GetAttribute(MarginProperty, false), CultureInfo.InvariantCulture);
+			Identifier = node.GetAttributeAs(IdentifierProperty, Identifier);
+			string sizeText = node.GetAttribute(SizeProperty, false);
+			if (sizeText != "")
+				Size = Size.FromString(sizeText);
+			string marginText = node.GetAttribute(MarginProperty, false);
+			if (marginText != "")
+				Margin = Margin.Parse(marginText, CultureInfo.InvariantCulture);
 			HorizontalAlignment = node.GetAttributeAs(HorizontalAlignmentProperty, HorizontalAlignment);
 			VerticalAlignment = node.GetAttributeAs(VerticalAlignmentProperty, VerticalAlignment);
 			Scale = node.GetAttributeAs(ScaleProperty, Scale);

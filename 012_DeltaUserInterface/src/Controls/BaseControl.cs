@@ -151,11 +151,10 @@ public abstract class BaseControl : BaseElement, IButton {
     /// </summary>
     /// <value>The hovered event.</value>
     public event ControlEvent Hovered {
-        // The shown CheckEventInInvocationList has an empty body, so adding the same handler twice
-        // makes it run twice.
         add {
-            CheckEventInInvocationList(hovered, value);
-            hovered += value;
+            if (!CheckEventInInvocationList(hovered, value)) {
+                hovered += value;
+            }
         }
         remove {
             hovered -= value;
@@ -168,8 +167,9 @@ public abstract class BaseControl : BaseElement, IButton {
     /// <value>The down event.</value>
     public event ControlEvent Down {
         add {
-            CheckEventInInvocationList(down, value);
-            down += value;
+            if (!CheckEventInInvocationList(down, value)) {
+                down += value;
+            }
         }
         remove {
             down -= value;
@@ -182,8 +182,9 @@ public abstract class BaseControl : BaseElement, IButton {
     /// <value>The pressed event.</value>
     public event ControlEvent Pressed {
         add {
-            CheckEventInInvocationList(pressed, value);
-            pressed += value;
+            if (!CheckEventInInvocationList(pressed, value)) {
+                pressed += value;
+            }
         }
         remove {
             pressed -= value;
@@ -196,8 +197,9 @@ public abstract class BaseControl : BaseElement, IButton {
     /// <value>The released event.</value>
     public event ControlEvent Released {
         add {
-            CheckEventInInvocationList(released, value);
-            released += value;
+            if (!CheckEventInInvocationList(released, value)) {
+                released += value;
+            }
         }
         remove {
             released -= value;
@@ -206,8 +208,9 @@ public abstract class BaseControl : BaseElement, IButton {
 
     public event ControlEvent DoubleClicked {
         add {
-            CheckEventInInvocationList(_doubleClicked, value);
-            _doubleClicked += value;
+            if (!CheckEventInInvocationList(_doubleClicked, value)) {
+                _doubleClicked += value;
+            }
         }
         remove {
             _doubleClicked -= value;
@@ -723,7 +726,11 @@ public abstract class BaseControl : BaseElement, IButton {
     private ControlEvent pressed;
     private ControlEvent released;
     private ControlEvent _doubleClicked;
-    private void CheckEventInInvocationList(ControlEvent controlEvent, Delegate addingDelegate) {
+    /// <summary>
+    /// True when the handler is in the event's list already, so the add accessors leave it there once.
+    /// </summary>
+    private bool CheckEventInInvocationList(ControlEvent controlEvent, Delegate addingDelegate) {
+        return controlEvent != null && Array.IndexOf(controlEvent.GetInvocationList(), addingDelegate) >= 0;
     }
 
     /// <summary>
