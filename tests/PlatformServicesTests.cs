@@ -90,6 +90,53 @@ namespace Delta.Tests
 			}
 		}
 
+		[Fact]
+		public void DamagedExpansionFileFailsAndTheDownloadIsStarted()
+		{
+			byte[] zip = MakeZip();
+			// A byte of the first entry's data.
+			zip[100] ^= 0xFF;
+			UsePlatform(zip.Length, "", 0);
+			try
+			{
+				File.WriteAllBytes(ExpansionPath("main", 1), zip);
+
+				DownloaderActivity activity = StartDownloader();
+				var status = (TextView)activity.FindViewById(Resource.Id.textView2);
+
+				Assert.False(File.Exists(ExpansionPath("main", 1)));
+				Assert.True(AndroidHost.RunUntil(() => status.Text == "Download failed because you may not have purchased this app"));
+				activity.PerformDestroy();
+			}
+			finally
+			{
+				UsePlatform(0, "", 0);
+				File.Delete(ExpansionPath("main", 1));
+			}
+		}
+
+		/// <summary>
+		/// Paused for want of wifi, the button grants the mobile network and the download goes on.
+		/// </summary>
+		[Fact]
+		public void GrantingTheMobileNetworkContinuesTheDownload()
+		{
+			const string Refused = "Download failed because you may not have purchased this app";
+			DownloaderActivity activity = StartDownloader();
+			var status = (TextView)activity.FindViewById(Resource.Id.textView2);
+			var pause = (Button)activity.FindViewById(Resource.Id.buttonPause);
+			Assert.True(AndroidHost.RunUntil(() => status.Text == Refused));
+			activity.OnDownloadStateChanged(DownloaderState.PausedNeedCellularPermission);
+			Assert.Equal("Resume", pause.Text);
+
+			pause.PerformClick();
+
+			Assert.Equal("Pause", pause.Text);
+			// The service asks the licence server again, which refuses.
+			Assert.True(AndroidHost.RunUntil(() => status.Text == Refused));
+			activity.PerformDestroy();
+		}
+
 		/// <summary>
 		/// Old expansion files go, the current main and patch files stay; a patch version without
 		/// a patch size needs no patch file.
@@ -100,15 +147,14 @@ namespace Delta.Tests
 			byte[] zip = MakeZip();
 			UsePlatform(zip.Length, "2", 0);
 			string content = Path.Combine(DirectoryHelper.GetBaseDataDirectory(), "Content");
-			string[] kept = { BaseFile("main", 1), BaseFile("patch", 2) };
-			string old = BaseFile("main", 0);
+			string[] kept = { ExpansionPath("main", 1), ExpansionPath("patch", 2) };
+			string old = ExpansionPath("main", 0);
 			try
 			{
 				Directory.CreateDirectory(content);
 				File.WriteAllText(Path.Combine(content, "old.xml"), "<old />");
 				foreach (string file in kept.Append(old))
 					File.WriteAllBytes(file, zip);
-				File.WriteAllBytes(ExpansionPath("main", 1), zip);
 
 				DownloaderActivity activity = StartDownloader();
 
@@ -122,7 +168,7 @@ namespace Delta.Tests
 			finally
 			{
 				UsePlatform(0, "", 0);
-				foreach (string file in kept.Append(old).Append(ExpansionPath("main", 1)))
+				foreach (string file in kept.Append(old))
 					File.Delete(file);
 			}
 		}
@@ -194,11 +240,6 @@ namespace Delta.Tests
 		private static string ExpansionPath(string kind, int version)
 		{
 			return Path.Combine(FileHelper.GetUncheckedSdCardDataPath(), ExpansionName(kind, version));
-		}
-
-		private static string BaseFile(string kind, int version)
-		{
-			return Path.Combine(DirectoryHelper.GetBaseDirectory(), ExpansionName(kind, version));
 		}
 
 		/// <summary>
@@ -456,10 +497,11 @@ namespace Delta.Tests
 
 		/// <summary>
 		/// The activity starts the reminder service. Its reminder pass is run here as its thread
-		/// runs it, for a player away 4 and 6 days.
+		/// runs it, for a player away 4 and 6 days: past day 3 and day 6 the lottery reminder comes
+		/// once each, past day 5 the gold reminder.
 		/// </summary>
 		[Fact]
-		public void LocalServiceRemindsAfterFiveDays()
+		public void LocalServiceRemindsOfTheLotteryAndAfterFiveDays()
 		{
 			AndroidHost.Start();
 			var manager = (NotificationManager)Android.App.Application.Context.GetSystemService(Context.NotificationService);
@@ -468,11 +510,30 @@ namespace Delta.Tests
 			LocalService fourDays = RunReminderPass(4);
 			LocalService sixDays = RunReminderPass(6);
 
-			Assert.DoesNotContain(manager.Posted, notification => notification.ContentIntent.Context == fourDays);
-			Notification reminder = manager.Posted.Single(notification => notification.ContentIntent.Context == sixDays);
+			Assert.Contains("Hero Lottery", manager.Posted.Single(notification => notification.ContentIntent.Context == fourDays).ContentText);
+			Notification[] reminders = manager.Posted.Where(notification => notification.ContentIntent.Context == sixDays).ToArray();
+			Assert.Equal(2, reminders.Length);
+			Assert.Contains("Hero Lottery", reminders[1].ContentText);
+			Notification reminder = reminders[0];
 			Assert.StartsWith("Free Gold!", reminder.ContentText);
 			Assert.Equal(Resource.Drawable.icon, reminder.Icon);
 			Assert.Equal(typeof(MonoDroidActivity), reminder.ContentIntent.Intent.Component.Type);
+		}
+
+		/// <summary>
+		/// Android stops the service through OnDestroy; its thread, asleep between passes, ends at
+		/// its next pass.
+		/// </summary>
+		[Fact]
+		public void StoppedLocalServiceEndsItsLoop()
+		{
+			var service = new LocalService();
+			service.OnCreate();
+			service.OnStart(new Intent(service, typeof(LocalService)), 1);
+
+			service.OnDestroy();
+
+			Assert.False((bool)typeof(LocalService).GetField("running", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(service));
 		}
 
 		private static LocalService RunReminderPass(int daysAway)

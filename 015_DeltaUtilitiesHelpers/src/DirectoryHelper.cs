@@ -9,11 +9,11 @@ namespace Delta.Utilities.Helpers
 	public static class DirectoryHelper
 	{
 		/// <summary>
-		/// Where the program's own files are.
+		/// Where the expansion (OBB) files are kept: the SD card folder.
 		/// </summary>
 		public static string GetBaseDirectory()
 		{
-			return AppContext.BaseDirectory;
+			return FileHelper.GetSdCardPath();
 		}
 
 		/// <summary>

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.IO.Compression;
+using System.IO.Hashing;
 
 namespace Delta.Utilities.Helpers
 {
@@ -21,6 +23,14 @@ namespace Delta.Utilities.Helpers
 		/// The end record may be followed by a comment of up to this many bytes.
 		/// </summary>
 		private const int MaxCommentLength = 0xFFFF;
+		/// <summary>
+		/// Stored data is read in parts of this many bytes to check its CRC-32.
+		/// </summary>
+		private const int ReadLength = 0x10000;
+		/// <summary>
+		/// The compression method of deflated entries; 0 is stored.
+		/// </summary>
+		private const int DeflateMethod = 8;
 		#endregion
 
 		#region Variables
@@ -52,8 +62,9 @@ namespace Delta.Utilities.Helpers
 		/// <summary>
 		/// True when the file has exactly expectedSize bytes and is whole: its end record is
 		/// found, the central directory lies before it and is read to its end, and the local
-		/// header and the data of every entry lie before the central directory. A download cut
-		/// short, one with bytes too many and one with a broken directory all fail.
+		/// header and the data of every entry lie before the central directory, and each entry's
+		/// data has the CRC-32 its header gives. A download cut short, one with bytes too many,
+		/// one with a broken directory and one with damaged data all fail.
 		/// </summary>
 		public bool Validate(long expectedSize)
 		{
@@ -85,7 +96,10 @@ namespace Delta.Utilities.Helpers
 					{
 						return false;
 					}
-					stream.Position = entryStart + 20;
+					stream.Position = entryStart + 10;
+					int method = reader.ReadUInt16();
+					stream.Position = entryStart + 16;
+					uint crc = reader.ReadUInt32();
 					long compressedSize = reader.ReadUInt32();
 					stream.Position = entryStart + 28;
 					int nameLength = reader.ReadUInt16();
@@ -95,14 +109,14 @@ namespace Delta.Utilities.Helpers
 					long localHeader = reader.ReadUInt32();
 					entryStart += CentralHeaderLength + nameLength + extraLength + commentLength;
 					if (entryStart > directoryEnd ||
-						!IsEntryWhole(localHeader, compressedSize, directoryStart))
+						!IsEntryWhole(localHeader, compressedSize, directoryStart, method, crc))
 					{
 						return false;
 					}
 				}
 				return entryStart == directoryEnd;
 			}
-			catch (EndOfStreamException)
+			catch (Exception ex) when (ex is EndOfStreamException || ex is InvalidDataException)
 			{
 				return false;
 			}
@@ -137,10 +151,11 @@ namespace Delta.Utilities.Helpers
 		}
 
 		/// <summary>
-		/// True when a local header starts at localHeader and it and the entry's data end before
-		/// the central directory.
+		/// True when a local header starts at localHeader, it and the entry's data end before the
+		/// central directory, and the data has the CRC-32 crc.
 		/// </summary>
-		private bool IsEntryWhole(long localHeader, long compressedSize, long directoryStart)
+		private bool IsEntryWhole(long localHeader, long compressedSize, long directoryStart,
+			int method, uint crc)
 		{
 			if (localHeader + LocalHeaderLength > directoryStart)
 			{
@@ -154,8 +169,34 @@ namespace Delta.Utilities.Helpers
 			stream.Position = localHeader + 26;
 			int nameLength = reader.ReadUInt16();
 			int extraLength = reader.ReadUInt16();
-			return localHeader + LocalHeaderLength + nameLength + extraLength + compressedSize <=
-				directoryStart;
+			long dataStart = localHeader + LocalHeaderLength + nameLength + extraLength;
+			return dataStart + compressedSize <= directoryStart &&
+				GetDataCrc(dataStart, compressedSize, method) == crc;
+		}
+
+		/// <summary>
+		/// The CRC-32 of an entry's data as it was packed: deflated data is inflated, other data
+		/// is taken as stored. Damaged deflated data throws InvalidDataException.
+		/// </summary>
+		private uint GetDataCrc(long dataStart, long compressedSize, int method)
+		{
+			var dataCrc = new Crc32();
+			stream.Position = dataStart;
+			if (method == DeflateMethod)
+			{
+				using (var inflated = new DeflateStream(stream, CompressionMode.Decompress, true))
+				{
+					dataCrc.Append(inflated);
+				}
+			}
+			else
+			{
+				for (long left = compressedSize; left > 0; left -= ReadLength)
+				{
+					dataCrc.Append(reader.ReadBytes((int)Math.Min(left, ReadLength)));
+				}
+			}
+			return dataCrc.GetCurrentHashAsUInt32();
 		}
 		#endregion
 	}

@@ -329,8 +329,6 @@ namespace Delta.Platforms.MonoDroid.Downloader
                 // the user saying that the game is in dire need of a better connection.
                 if (waitingForCelularPermission)
                 {
-                    // Granting cellular permission sets isPaused to false first, so the toggle
-                    // below requests a pause right after the continue.
                     isPaused = false;
                     waitingForCelularPermission = false;
                     DownloadsDatabase.Flags |= ServiceFlags.FlagsDownloadOverCellular; //Set the flag
@@ -338,8 +336,7 @@ namespace Delta.Platforms.MonoDroid.Downloader
                     // this call throws.
                     downloaderService.RequestContinueDownload();
                 }
-                
-                if (downloaderService != null)
+                else if (downloaderService != null)
                 {
                     // Toggle the pause state of the download service
                     if (isPaused)

@@ -56,10 +56,7 @@ namespace Delta.Platforms.MonoDroid.Push
         {
             if ( localThread != null )
             {
-                // Thread.Abort ends the loop even while it is in Sleep; running is cleared
-                // afterwards.
-                localThread.Abort();
-
+                // The loop ends at its next pass, once it wakes from Sleep.
                 running = false;
             }
 
@@ -71,6 +68,7 @@ namespace Delta.Platforms.MonoDroid.Push
             bool day5 = false;
             bool day14 = false;
             bool day25 = false;
+            int lotteries = 0;
 
             // Checks once a minute. Each threshold fires once, and because of the else-if chain
             // only the highest band reached is checked on each pass.
@@ -103,12 +101,12 @@ namespace Delta.Platforms.MonoDroid.Push
                     }
                 }
 
-                // TotalDays is fractional, so this is true only when the span falls exactly on a
-                // multiple of three days, which includes the very first pass at zero.
-                if ( span.TotalDays % 3 == 0 )
+                // Fires once each time another three days have passed.
+                if ( (int)( span.TotalDays / 3 ) > lotteries )
                 {
                     CreateNotification( "SoulCraft 2", "Play the free “Hero Lottery” to get a different hero and continue your quest." );
                 }
+                lotteries = (int)( span.TotalDays / 3 );
 
                 Thread.Sleep( 60 * 1000 );
             }
