@@ -97,6 +97,51 @@ namespace Delta.Tests
 		}
 
 		[Fact]
+		public void MusicStoppedByTheGameStaysStoppedAndPlayingMusicPausesWithTheActivity()
+		{
+			Music music = null;
+			MonoDroidActivity activity = ContentTests.StartProgram(() =>
+			{
+				music = Music.Create("TestMusic");
+				music.Play();
+			});
+			Assert.True(AndroidHost.RunUntil(() => music.State == MediaState.Playing));
+			var player = (MediaPlayer)typeof(MonoDroidMusic).GetField("nativePlayer", BindingFlags.NonPublic |
+				BindingFlags.Instance).GetValue(music);
+			music.Stop();
+			activity.PerformPause();
+			activity.PerformRestart();
+			activity.PerformResume();
+			bool stoppedPlays = player.IsPlaying;
+			music.Play();
+			activity.PerformPause();
+			bool pausedPlays = player.IsPlaying;
+			activity.PerformRestart();
+			activity.PerformResume();
+			bool resumedPlays = player.IsPlaying;
+			ContentTests.QuitProgram(activity);
+
+			Assert.Equal(new[] { false, false, true }, new[] { stoppedPlays, pausedPlays, resumedPlays });
+		}
+
+		[Fact]
+		public void MusicSetNotToLoopWhilePlayingEnds()
+		{
+			Music music = null;
+			int ended = 0;
+			MonoDroidActivity activity = ContentTests.StartProgram(() =>
+			{
+				music = Music.Create("TestMusic");
+				music.Ended += () => ended++;
+				music.Play();
+			});
+			Assert.True(AndroidHost.RunUntil(() => music.State == MediaState.Playing));
+			music.Looping = false;
+			Assert.True(AndroidHost.RunUntil(() => ended == 1));
+			ContentTests.QuitProgram(activity);
+		}
+
+		[Fact]
 		public void VideoReportsThatItCannotPlayOnThisPlatform()
 		{
 			Video video = null;

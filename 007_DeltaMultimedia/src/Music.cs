@@ -165,7 +165,7 @@ namespace Delta.Multimedia
 			if (State != MediaState.Stopped)
 				StopNative();
 
-			// Cleared so the next Play calls PlayNative again instead of just unpausing.
+			// Cleared so Update runs again and reports the stop.
 			Paused = false;
 		} // End method
 

@@ -62,6 +62,20 @@ namespace Delta.Multimedia.MonoDroid
 			}
 		}
 
+		/// <summary>
+		/// Gets/sets whether the music repeats; a loaded player gets the value at once.
+		/// </summary>
+		public override bool Looping
+		{
+			get { return isLooping; }
+			set
+			{
+				isLooping = value;
+				if (nativePlayer != null)
+					nativePlayer.Looping = value;
+			}
+		}
+
 		#region Member data handling
 		MediaPlayer nativePlayer;
 		float lastVolume = 0f;
@@ -81,9 +95,10 @@ namespace Delta.Multimedia.MonoDroid
 			// If the app is paused while music is playing, pause the music and remember it for the restart
 			MonoDroidActivity.OnAppPause += delegate
 			{
-				// Only a music object that already has a player is paused, so the pause handler
-				// never loads one.
-				if (Music.Current is MonoDroidMusic && (Music.Current as MonoDroidMusic).nativePlayer != null)
+				// Only music that is playing is paused, so the pause handler never loads a player
+				// and stopped music stays stopped.
+				if (Music.Current is MonoDroidMusic && (Music.Current as MonoDroidMusic).nativePlayer != null
+					&& (Music.Current as MonoDroidMusic).nativePlayer.IsPlaying)
 				{
 					(Music.Current as MonoDroidMusic).pausedAfterHome = true;
 					(Music.Current as MonoDroidMusic).nativePlayer.Pause();
