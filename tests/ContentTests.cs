@@ -433,6 +433,21 @@ namespace Delta.Tests
 		}
 
 		[Fact]
+		public void PvrFileAskedToSkipAllItsLevelsGivesItsSmallestLevel()
+		{
+			// 8x8 and 4x4 PVRTC4 levels, each at least 2x2 blocks of 8 bytes.
+			byte[] levels = Enumerable.Range(0, 64).Select(index => (byte)index).ToArray();
+			string path = TemporaryFile("moss.pvr", Pvr(8, 1, 0, 4, levels));
+
+			PvrFile.PvrInfo info;
+			byte[] data;
+			PvrFile.GetCompressedData(path, out info, out data, 3, true);
+
+			Assert.Equal(new[] { 4, 4, 32, 1 }, new[] { info.Width, info.Height, info.DataLength, info.NumberOfMipmaps });
+			Assert.Equal(levels.Skip(32), data);
+		}
+
+		[Fact]
 		public void UncompressedDdsMipLevelsAreSizedByTheirPixels()
 		{
 			// 4x4, 2x2 and 1x1 levels of 3 byte BGR pixels: 48 + 12 + 3 bytes.

@@ -261,6 +261,18 @@ namespace Delta.Tests
 				line.Contains("gl_Position = vec4(0.0)"));
 		}
 
+		[Fact]
+		public void ShaderWhoseStagesDoNotLinkLogsTheLinkLog()
+		{
+			WriteShader("Unlinked.shader", PositionOnly + "--##dsf##--\nprecision mediump float;\nvarying vec4 color;\n" +
+				"void main() { gl_FragColor = color; }\n");
+			bool rendered = true;
+			RunOneFrame(() => rendered = Shader.Create("GraphicsUnlinkedShader").Render(delegate { }));
+			Assert.False(rendered);
+			Assert.Contains(Log.History, line => line.Contains("Linking Shader 'GraphicsUnlinkedShader' failed") &&
+				line.Contains("color"));
+		}
+
 		/// <summary>
 		/// The images are 2x2 pixels: the PNG red, green on top and blue, white below, the DDS
 		/// the same colours the other way round.
@@ -301,6 +313,24 @@ namespace Delta.Tests
 			Assert.Equal(new byte[] { 90, 90, 90, 255 }, missing[1]);
 			Assert.Equal(new byte[] { 90, 90, 90, 255 }, missing[2]);
 			Assert.Equal(new Size(4), missingImage.PixelSize);
+		}
+
+		[Fact]
+		public void ImageDisposedAndCreatedAgainFromItsFileDrawsItsPixels()
+		{
+			WriteShader("Textured.shader", Textured);
+			WritePng("Blue.png", 1, 1, 0, 0, 255, 255);
+			byte[] drawn = null;
+			RunOneFrame(() =>
+			{
+				Shader shader = Shader.Create("GraphicsTexturedShader");
+				Image image = Image.Create("GraphicsBlueImage");
+				Draw(shader, Quad(), ShaderUniformNames.DiffuseMap, image);
+				image.Dispose();
+				Draw(shader, Quad(), ShaderUniformNames.DiffuseMap, Image.Create("GraphicsBlueImage"));
+				drawn = ReadPixel(400, 240);
+			});
+			Assert.Equal(new byte[] { 0, 0, 255, 255 }, drawn);
 		}
 
 		[Fact]

@@ -127,6 +127,9 @@ namespace Delta.Graphics
             if (imageHandle != -1 && nativeData != null)
             {
                 DisposeTexture();
+                // The file's entry goes with its texture, so the next read loads the file again.
+                foreach (var entry in AllImageHandles.Where(pair => (int)pair.Value == imageHandle).ToList())
+                    AllImageHandles.Remove(entry.Key);
             }
             // Resetting to -1 makes the next ImageHandle read load the image again.
             imageHandle = -1;

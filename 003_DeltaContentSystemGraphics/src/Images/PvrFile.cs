@@ -204,6 +204,9 @@ namespace Delta.ContentSystem.Graphics.Images
 					loadedMipLevels = 0,
 					mipMapOffset = 0;
 
+					// Asked to skip every level, the smallest level is loaded instead, with its own
+					// size.
+					skipMipLevels = Math.Min (skipMipLevels, (int)psi.numMipmaps);
 					for (int i = 0; i < (psi.numMipmaps + 1); i++) {
 						// Example: 256x256 PVRTC2 gives 32*64 blocks * 8 bytes = 16384 bytes.
 						mipLevelSize = (int)(mipLevelBlocksInWitdh * mipLevelBlocksInHeight * imageInfo.BlockSizeInByte);
@@ -232,15 +235,6 @@ namespace Delta.ContentSystem.Graphics.Images
 
 						mipLevelBlocksInWitdh = Helpers.MathHelper.Max (imageInfo.MinBlockWidth, width / imageInfo.BlockWidthInPixel);
 						mipLevelBlocksInHeight = Helpers.MathHelper.Max (imageInfo.MinBlockHeight, height / imageInfo.BlockHeightInPixel);
-					}
-
-					// If every level was skipped, the smallest level computed last is loaded
-					// instead, with its halved sizes.
-					if(loadedMipLevels == 0) {
-						firstMipLevelSize = mipLevelSize;
-						loadedMipLevels = 1;
-						mipLevelWidth = width;
-						mipLevelHeight = height;
 					}
 
 					imageInfo.DataLength = firstMipLevelSize;

@@ -135,6 +135,8 @@ namespace Delta.Graphics.BaseOpenGL
 			ApplyVertexBinding();
 			if (!LinkProgram())
 			{
+				// The log is read before the program is deleted.
+				Log.Warning("Linking Shader '" + data.Name + "' failed:\n" + GetProgramErrorLog());
 				DeleteProgram();
 				return -1;
 			}
