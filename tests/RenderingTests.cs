@@ -410,6 +410,39 @@ namespace Delta.Tests
 		}
 
 		[Fact]
+		public void TextAndSpriteAreDrawnAgainInTheNewContextAfterHomeAndBack()
+		{
+			Font font = null;
+			Material2D sprite = null;
+			StartProgram(() =>
+			{
+				font = new Font("RenderingFont", 16, FontStyle.Normal);
+				sprite = new Material2D("RenderingBlue");
+			}, frame =>
+			{
+				sprite.Draw(new Rectangle(0.1f, 0.3f, 0.1f, 0.1f));
+				font.Write(new Point(0.5f, 0.5f), "A", Color.Red);
+				return false;
+			});
+			WaitFor(() => frames >= 2);
+			MonoDroidGameView view = MonoDroidActivity.OurGameView;
+			activity.PerformPause();
+			activity.PerformStop();
+			view.DestroySurface();
+			activity.PerformRestart();
+			activity.PerformStart();
+			activity.PerformResume();
+			view.CreateSurface();
+			int framesBefore = frames;
+			WaitFor(() => frames > framesBefore);
+			byte[] screen = view.Holder.Surface.ShownFrame;
+			QuitProgram();
+
+			Assert.Equal(new byte[] { 255, 0, 0 }, Pixel(screen, 400, 240));
+			Assert.Equal(new byte[] { 0, 0, 255 }, Pixel(screen, 120, 120));
+		}
+
+		[Fact]
 		public void PlaneTurnsByItsRotationAndClippedQuadsKeepToTheirArea()
 		{
 			Material3DColored plane = null;

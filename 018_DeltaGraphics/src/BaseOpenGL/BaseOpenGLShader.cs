@@ -210,6 +210,7 @@ namespace Delta.Graphics.BaseOpenGL
 			if (shaderHandle != -1) //ncrunch: no coverage
 				DeleteProgram();
 			shaderHandle = -1;
+			base.Dispose();
 		}
 
 		public override void PrepareShaderParameters()
