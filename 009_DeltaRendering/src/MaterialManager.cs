@@ -1216,16 +1216,14 @@ namespace Delta.Rendering
 			}
 
 			/// <summary>
-			/// Like InvalidateDynamicGeometry, but it also disposes shaders and atlas images and
-			/// keeps the lists for reuse. Cleared material caches force a new lookup.
+			/// Like InvalidateDynamicGeometry, but it also disposes atlas images and keeps the
+			/// lists for reuse. Cleared material caches force a new lookup.
 			/// </summary>
 			public void FreeResources()
 			{
 				for ( int i = renderListByShader.Count, j = 0; j < i; j++ )
 				{
 					RenderGeometryByShader s = renderListByShader[ j ];
-
-					s.Shader.Dispose();
 
 					for ( int k = s.RenderListByAtlas.Count, l = 0; l < k; l++ )
 					{

@@ -79,6 +79,8 @@ namespace Delta.ContentSystem
 				}
 				nativeData = loadedData;
 				isLoaded = true;
+				if (ContentManager.Instance != null)
+					ContentManager.Instance.AddLoadedContent(this, type);
 				UpdateData(loadedData);
 			}
 		}

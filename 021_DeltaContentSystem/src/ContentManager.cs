@@ -28,7 +28,7 @@ namespace Delta.ContentSystem
 			new Dictionary<string, List<ContentData>>();
 
 		/// <summary>
-		/// The images and shaders that looked up their entry, which hold data of the graphics
+		/// The images and shaders loaded since the last Dispose, which hold data of the graphics
 		/// device; Dispose releases them.
 		/// </summary>
 		private readonly List<WeakReference<Content>> graphicsContent = new List<WeakReference<Content>>();
@@ -84,15 +84,23 @@ namespace Delta.ContentSystem
 		/// </summary>
 		protected internal virtual ContentData GetContentData(Content contentClass, string name, ContentType type)
 		{
-			if (type == ContentType.Image || type == ContentType.Shader)
-				lock (graphicsContent)
-					graphicsContent.Add(new WeakReference<Content>(contentClass));
 			List<ContentData> entries;
 			if (name != null && contentDataDictionary.TryGetValue(name, out entries))
 				foreach (ContentData entry in entries)
 					if (entry.Type == type)
 						return entry;
 			return null;
+		}
+
+		/// <summary>
+		/// Keeps loaded content that holds data of the graphics device (images and shaders) for
+		/// Dispose.
+		/// </summary>
+		internal void AddLoadedContent(Content content, ContentType type)
+		{
+			if (type == ContentType.Image || type == ContentType.Shader)
+				lock (graphicsContent)
+					graphicsContent.Add(new WeakReference<Content>(content));
 		}
 
 		/// <summary>
