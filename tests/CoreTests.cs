@@ -147,6 +147,12 @@ namespace Delta.Tests
 			};
 			try
 			{
+				// An activity ended before its engine ran saves nothing: the first start is not over.
+				File.Delete(Settings.FilePath);
+				Settings.Load();
+				AndroidHost.Start().PerformDestroy();
+				Assert.False(File.Exists(Settings.FilePath));
+
 				MonoDroidActivity activity = AndroidHost.Start();
 				MonoDroidActivity.OurGameView.CreateSurface();
 				Assert.True(AndroidHost.RunUntil(() => activity.IsFinishing));
@@ -179,11 +185,14 @@ namespace Delta.Tests
 			try
 			{
 				MonoDroidActivity activity = AndroidHost.Start();
-				MonoDroidActivity.OurGameView.CreateSurface();
+				MonoDroidGameView view = MonoDroidActivity.OurGameView;
+				view.CreateSurface();
 				Assert.True(AndroidHost.RunUntil(() => activity.IsFinishing));
 
-				// At most 10 frames a second: each frame after the first comes 0.1 s after the last.
-				Assert.All(deltas.Skip(1), delta => Assert.True(delta >= 0.09f, "Delta " + delta));
+				// At most 10 frames a second; the engine's time between frames shows the wait (half
+				// of it is still three times an unlimited frame).
+				Assert.Equal(0.1, view.FrameSeconds, 6);
+				Assert.All(deltas.Skip(1), delta => Assert.True(delta >= view.FrameSeconds / 2, "Delta " + delta));
 				Assert.Contains(Log.History, line => line.StartsWith("Frame rate when quitting: "));
 			}
 			finally

@@ -25,9 +25,9 @@ namespace Delta.Platforms.MonoDroid
 	{
 		#region Constants
 		/// <summary>
-		/// Frames are paced to at most 60 per second, or fewer where Settings.Debug limits them.
+		/// Frames are paced to at most 60 per second.
 		/// </summary>
-		private const double FrameSeconds = 1.0 / 60;
+		private const double MinFrameSeconds = 1.0 / 60;
 		#endregion
 
 		#region Variables
@@ -47,6 +47,19 @@ namespace Delta.Platforms.MonoDroid
 		public Rect SurfaceRect
 		{
 			get { return Holder.SurfaceFrame; }
+		}
+
+		/// <summary>
+		/// Seconds from the start of one frame to the next: 1/60, or longer where
+		/// Settings.Debug limits the frame rate (0 is no limit).
+		/// </summary>
+		public double FrameSeconds
+		{
+			get
+			{
+				int limit = BralaVan.Settings.Debug.LimitFramerateNumber;
+				return limit > 0 ? Math.Max(MinFrameSeconds, 1.0 / limit) : MinFrameSeconds;
+			}
 		}
 		#endregion
 
@@ -150,9 +163,7 @@ namespace Delta.Platforms.MonoDroid
 					double now = frameWatch.Elapsed.TotalSeconds;
 					OnRenderFrame(new FrameEventArgs(now - lastFrameSeconds));
 					lastFrameSeconds = now;
-					int limit = BralaVan.Settings.Debug.LimitFramerateNumber;
-					double frameSeconds = limit > 0 ? Math.Max(FrameSeconds, 1.0 / limit) : FrameSeconds;
-					int rest = (int)Math.Ceiling((frameSeconds - (frameWatch.Elapsed.TotalSeconds - now)) * 1000);
+					int rest = (int)Math.Ceiling((FrameSeconds - (frameWatch.Elapsed.TotalSeconds - now)) * 1000);
 					if (rest > 0)
 						Thread.Sleep(rest);
 				}

@@ -129,15 +129,19 @@ namespace BralaVan
 		}
 
 		/// <summary>
-		/// Ends the engine at the next tick; settings changed while it ran are saved.
+		/// Ends the engine at the next tick; when it was running, settings changed since they
+		/// were loaded are saved.
 		/// </summary>
 		public static void Quit()
 		{
-			if (!quit && Settings.Debug.LogFramerateWhenQuitting)
-				Log.Info("Frame rate when quitting: " + Time.FramesPerSecond);
+			if (IsRunning)
+			{
+				if (Settings.Debug.LogFramerateWhenQuitting)
+					Log.Info("Frame rate when quitting: " + Time.FramesPerSecond);
+				if (Settings.Debug.needsSave)
+					Settings.Save();
+			}
 			quit = true;
-			if (Settings.Debug.needsSave)
-				Settings.Save();
 		}
 
 		/// <summary>

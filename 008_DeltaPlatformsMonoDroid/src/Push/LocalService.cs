@@ -47,8 +47,8 @@ namespace Delta.Platforms.MonoDroid.Push
 
             if ( localThread != null && !running )
             {
-                localThread.Start();
                 running = true;
+                localThread.Start();
             }
         }
 
