@@ -657,8 +657,8 @@ namespace Delta.Rendering.Basics.Fonts
             // Each line of centered text is centered by its own width, so a text of several lines
             // starts half its first line's width left of the rect center; the offset is rotated
             // together with the pen direction.
-            string[] lines = text.Split('\n');
-            if (lines.Length > 1 && alignment == TextAlignmentType.Center)
+            string[] lines = alignment == TextAlignmentType.Center ? text.Split('\n') : null;
+            if (lines != null && lines.Length > 1)
                 textScreenWidth = TextWidth(lines[0]);
             Point startOffset = new Point(textScreenWidth / 2, 0);
             Point progression = new Point(1, 0); // texts are drawn from the pen, from left to right
