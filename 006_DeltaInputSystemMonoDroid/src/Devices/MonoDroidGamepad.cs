@@ -187,28 +187,30 @@ namespace Delta.InputSystem.MonoDroid.Devices
 		protected override void Update ()
 		{
 			base.Update ();
-			// Add-on controller values are written after the motion event values, so when both are
-			// present the add-on values win.
-			foreach(MogaGamePad additionalGamepad in additionalGamepadDevices)
+			// The lock keeps the handlers from adding while the list is filled and drained
+			lock(lockObject)
 			{
-				additionalGamepad.GetNativeEvents(ref nativeEvents, ref hasData);
+				// Add-on controller values are written after the motion event values, so when both are
+				// present the add-on values win.
+				foreach(MogaGamePad additionalGamepad in additionalGamepadDevices)
+				{
+					additionalGamepad.GetNativeEvents(ref nativeEvents, ref hasData);
 			
-				additionalGamepad.GetNaiveAxisData(ref leftStickData, ref rightStickData, ref leftTriggerData, ref rightTriggerData);
-			}
+					additionalGamepad.GetNaiveAxisData(ref leftStickData, ref rightStickData, ref leftTriggerData, ref rightTriggerData);
+				}
 			
-			// If we don't have data we don't need to update the rest
-			if(hasData == false)
-				return;
+				// If we don't have data we don't need to update the rest
+				if(hasData == false)
+					return;
 			
-			// Unlike the keyboard and mouse, this update takes no lock, although the event
-			// handlers add to the same list.
-			for(int i = 0; i < nativeEvents.Count; i++)
-			{
-				ChangeState(nativeEvents[i]);
-			}
-			nativeEvents.Clear();
+				for(int i = 0; i < nativeEvents.Count; i++)
+				{
+					ChangeState(nativeEvents[i]);
+				}
+				nativeEvents.Clear();
 			 
-			hasData = false;
+				hasData = false;
+			}
 		}
 		#endregion
 		
@@ -226,12 +228,15 @@ namespace Delta.InputSystem.MonoDroid.Devices
 				// Returning false leaves the event unhandled for this handler.
 				return false;
 			}
-			hasData = true;
-			// An unmapped key still sets hasData and returns true, so the event counts as handled
-			// without adding anything.
-			GamePadButton gamePadButton = GetGamePadbutton(keyCode);
-			if(gamePadButton != GamePadButton.UNKNOWN)
-				nativeEvents.Add(new GamePadData(gamePadButton, InputState.PRESSED));
+			lock(lockObject)
+			{
+				hasData = true;
+				// An unmapped key still sets hasData and returns true, so the event counts as handled
+				// without adding anything.
+				GamePadButton gamePadButton = GetGamePadbutton(keyCode);
+				if(gamePadButton != GamePadButton.UNKNOWN)
+					nativeEvents.Add(new GamePadData(gamePadButton, InputState.PRESSED));
+			}
 
 			return true;
 		}
@@ -244,10 +249,13 @@ namespace Delta.InputSystem.MonoDroid.Devices
 			{
 				return false;
 			}
-			hasData = true;
-			GamePadButton gamePadButton = GetGamePadbutton(keyCode);
-			if(gamePadButton != GamePadButton.UNKNOWN)
-				nativeEvents.Add(new GamePadData(gamePadButton, InputState.RELEASED));
+			lock(lockObject)
+			{
+				hasData = true;
+				GamePadButton gamePadButton = GetGamePadbutton(keyCode);
+				if(gamePadButton != GamePadButton.UNKNOWN)
+					nativeEvents.Add(new GamePadData(gamePadButton, InputState.RELEASED));
+			}
 
 			return true;
 		}

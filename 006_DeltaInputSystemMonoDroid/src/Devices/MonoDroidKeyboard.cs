@@ -48,11 +48,14 @@ namespace Delta.InputSystem.MonoDroid.Devices
 			// Is a key we know of
 			if(ContainsKeyboardButton((int)keyCode))
 			{
-				hasData = true;
-				LastInputFromRemote = isPhysicalKeyboards;
+				lock(lockObject)
+				{
+					hasData = true;
+					LastInputFromRemote = isPhysicalKeyboards;
 
-				KeyboardButton keyBoardButton = GetKeyboardButton(keyCode);
-				nativeEvents.Add(new KeyboardData(keyBoardButton, InputState.PRESSED));
+					KeyboardButton keyBoardButton = GetKeyboardButton(keyCode);
+					nativeEvents.Add(new KeyboardData(keyBoardButton, InputState.PRESSED));
+				}
 			}
 
 			return true;
@@ -71,11 +74,14 @@ namespace Delta.InputSystem.MonoDroid.Devices
 			
 			if(ContainsKeyboardButton((int)keyCode))
 			{
-				hasData = true;
-				LastInputFromRemote = isPhysicalKeyboards;
+				lock(lockObject)
+				{
+					hasData = true;
+					LastInputFromRemote = isPhysicalKeyboards;
 
-				KeyboardButton keyBoardButton = GetKeyboardButton(keyCode);
-				nativeEvents.Add(new KeyboardData(keyBoardButton, InputState.RELEASED));
+					KeyboardButton keyBoardButton = GetKeyboardButton(keyCode);
+					nativeEvents.Add(new KeyboardData(keyBoardButton, InputState.RELEASED));
+				}
 			}
 			return true;
 		}
@@ -86,8 +92,7 @@ namespace Delta.InputSystem.MonoDroid.Devices
 		{
 			base.Update ();
 			
-			// The lock keeps the list from changing while it is drained; the handlers themselves
-			// do not take the lock when adding.
+			// The lock keeps the handlers from adding while the list is drained
 			lock(lockObject)
 			{
 				if(hasData == false)
