@@ -22,8 +22,8 @@ namespace Delta.ContentSystem.Graphics.ShaderFeatures
         /// <summary> Gets the required/depended shader feature(s).</summary>
         public ShaderFeatureFlags RequiredShaderFeatures
         {
-            // Requires LightMap instead of Basic.
-            get { return ShaderFeatureFlags.LightMap; }
+            // Requires NormalMap instead of Basic.
+            get { return ShaderFeatureFlags.NormalMap; }
         }
 
         /// <summary> Gets the parameters for this feature.</summary>
