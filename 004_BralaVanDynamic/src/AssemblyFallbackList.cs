@@ -158,9 +158,9 @@ namespace BralaVan.Dynamic {
             AddType(list, "Delta.InputSystem.Windows", "WiimoteAccelerometer", 50);
             AddType(list, "Delta.InputSystem.Windows", "WindowsKeyboard", 50);
             AddType(list, "Delta.InputSystem.Windows", "WindowsTouch", 50);
-            // The relative path is joined to the project exactly as written, like every other
-            // entry, so TypeName is the project name followed by this whole string.
-            AddType(list, "Delta.InputSystem.Windows", "Delta.InputSystem.MonoTouch.WindowsGamePad", 50);
+            // This entry already holds a full type name, so it is added directly with the project
+            // as its assembly.
+            list.Add(new ImplementingType("Delta.InputSystem.MonoTouch.WindowsGamePad", "Delta.InputSystem.Windows", 50));
             AddType(list, "Delta.InputSystem.Windows", "WindowsMouse", 50);
             AddType(list, "Delta.InputSystem.Windows", "WiimoteGamePad", 50);
 
@@ -178,7 +178,7 @@ namespace BralaVan.Dynamic {
             list = new List<ImplementingType>();
 
             AddType(list, "Delta.InputSystem.Xna", "XnaGamePad", 50);
-            AddType(list, "Delta.InputSystem.Windows", "Delta.InputSystem.MonoTouch.WindowsGamePad", 50);
+            list.Add(new ImplementingType("Delta.InputSystem.MonoTouch.WindowsGamePad", "Delta.InputSystem.Windows", 50));
             AddType(list, "Delta.InputSystem.Windows", "WiimoteGamePad", 50);
 
             AddTypeList(implementingTypeMap, list, "BaseGamePad");
@@ -461,15 +461,15 @@ namespace BralaVan.Dynamic {
 
             list = new List<ImplementingType>();
 
-            // The relative path is joined to the project exactly as written, as with every other
-            // entry.
-            AddType(list, "Delta.Rendering.VertexFormats", "Delta.Graphics.Vertices.Textured2DVertex", 50);
-            AddType(list, "Delta.Rendering.VertexFormats", "Delta.Graphics.Vertices.TangentVertex", 50);
-            AddType(list, "Delta.Rendering.VertexFormats", "Delta.Graphics.Vertices.TexturedColoredVertex", 50);
-            AddType(list, "Delta.Rendering.VertexFormats", "Delta.Graphics.Vertices.SkinnedVertex", 50);
-            AddType(list, "Delta.Rendering.VertexFormats", "Delta.Graphics.Vertices.Textured3DVertex", 50);
-            AddType(list, "Delta.Rendering.VertexFormats", "Delta.Graphics.Vertices.LightmapVertex", 50);
-            AddType(list, "Delta.Rendering.VertexFormats", "Delta.Graphics.Vertices.ColoredVertex", 50);
+            // These entries already hold full type names, so they are added directly with the
+            // project as their assembly.
+            list.Add(new ImplementingType("Delta.Graphics.Vertices.Textured2DVertex", "Delta.Rendering.VertexFormats", 50));
+            list.Add(new ImplementingType("Delta.Graphics.Vertices.TangentVertex", "Delta.Rendering.VertexFormats", 50));
+            list.Add(new ImplementingType("Delta.Graphics.Vertices.TexturedColoredVertex", "Delta.Rendering.VertexFormats", 50));
+            list.Add(new ImplementingType("Delta.Graphics.Vertices.SkinnedVertex", "Delta.Rendering.VertexFormats", 50));
+            list.Add(new ImplementingType("Delta.Graphics.Vertices.Textured3DVertex", "Delta.Rendering.VertexFormats", 50));
+            list.Add(new ImplementingType("Delta.Graphics.Vertices.LightmapVertex", "Delta.Rendering.VertexFormats", 50));
+            list.Add(new ImplementingType("Delta.Graphics.Vertices.ColoredVertex", "Delta.Rendering.VertexFormats", 50));
 
             AddTypeList(implementingTypeMap, list, "IVertex");
 
