@@ -36,12 +36,14 @@ namespace BralaVan.Dynamic {
         internal void CheckIfDependencyAssemblyIsUpdated() {
             // If no path matched before, the search runs again on every call, because
             // developmentPath is still null.
-            if (developmentPath == null && Settings.Debug.AllowDevelopmentAssemblyUpdating) {
-                foreach (var possibleDevelopmentPath in AssemblyListGenerator.DevelopmentProjectPaths) {
-                    // Matches the path's Name against the assembly name and takes the first match.
-                    if (possibleDevelopmentPath.Name == AssemblyName) {
-                        developmentPath = possibleDevelopmentPath;
-                        break;
+            if (Settings.Debug.AllowDevelopmentAssemblyUpdating) {
+                if (developmentPath == null) {
+                    foreach (var possibleDevelopmentPath in AssemblyListGenerator.DevelopmentProjectPaths) {
+                        // Matches the path's Name against the assembly name and takes the first match.
+                        if (possibleDevelopmentPath.Name == AssemblyName) {
+                            developmentPath = possibleDevelopmentPath;
+                            break;
+                        }
                     }
                 }
                 // Calls the path's own CheckIfDependencyAssemblyIsUpdated with this assembly name,
