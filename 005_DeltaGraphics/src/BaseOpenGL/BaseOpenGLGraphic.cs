@@ -91,8 +91,8 @@ namespace Delta.Graphics.BaseOpenGL
             // Each public static field name, with the prefix, is looked up as a native function
             // name.
             IntPtr extensionFunctionAddress = internalContext.GetAddress(functionPrefix + extField.Name);
-            // The cast keeps only the low 32 bits of the address.
-            if ((UInt32)(Int32)extensionFunctionAddress >= MinValidAddress)
+            // The full address is compared as an unsigned value.
+            if ((UInt64)extensionFunctionAddress.ToInt64() >= MinValidAddress)
             {
                // load the extension
                var ExtensionDelegate = Marshal.GetDelegateForFunctionPointer(
