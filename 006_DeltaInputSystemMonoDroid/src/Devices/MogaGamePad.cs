@@ -106,6 +106,8 @@ namespace Delta.InputSystem.MonoDroid.Devices
 		public void GetNativeEvents(ref List<GamePadData> nativeEvents, ref bool hasData)
 		{
 			int[] currentGamePadButtonStates = GetNativeKeyStates();
+			if(currentGamePadButtonStates == null)
+				return;
 			
 			for(int i = 0; i < NumGamepadButtons; i++)
 			{
@@ -118,7 +120,7 @@ namespace Delta.InputSystem.MonoDroid.Devices
 			}
 	
 			// Keeps the native array as the previous state. If the Java call returned null, the
-			// loop above has already thrown before this line.
+			// method has already returned before this line.
 			lastGamePadButtonStates = currentGamePadButtonStates;
 		}
 		
@@ -130,6 +132,8 @@ namespace Delta.InputSystem.MonoDroid.Devices
 		{
 			// Get the values from Java
 			float[] gamePadAxisValues = GetNativeAxisValues();
+			if(gamePadAxisValues == null)
+				gamePadAxisValues = new float[NumGamepadAxis];
 			float leftStickX = gamePadAxisValues[0];
 			// Y is negated on both sticks so that up reads as positive; the same flip is used for
 			// Android motion events in MonoDroidGamePad.
