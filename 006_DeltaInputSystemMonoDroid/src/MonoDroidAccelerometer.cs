@@ -9,8 +9,7 @@ using Delta.Utilities.Helpers;
 namespace Delta.InputSystem.MonoDroid
 {
     /// <summary>
-    /// Reports as connected even when the device has no sensor; Acceleration then reads through a
-    /// null listener.
+    /// Reports as connected even when the device has no sensor; Acceleration then reads as zero.
     /// </summary>
     internal class MonoDroidAccelerometer : BaseAccelerometer
     {
@@ -54,8 +53,8 @@ namespace Delta.InputSystem.MonoDroid
         /// </value>
         public override Vector Acceleration
         {
-            // Stays null when the constructor returned early, in which case this getter throws.
-            get { return this.listener.Acceleration; }
+            // The listener stays null when the constructor returned early; zero is reported then.
+            get { return this.listener != null ? this.listener.Acceleration : Vector.Zero; }
         }
 
         /// <value>
