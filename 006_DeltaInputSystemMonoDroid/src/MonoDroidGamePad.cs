@@ -220,9 +220,8 @@ namespace Delta.InputSystem.MonoDroid
             KeyboardEventData[] keysDown;
             KeyboardEventData[] keysUp;
             InputButton button;
-            InputState currentState;
-            // Starts from every game pad button; any button not touched by an event this frame is
-            // driven towards Up at the end.
+            // Starts from every game pad button; a held button not touched by an event this frame
+            // stays Down at the end, any other is driven towards Up.
             this.buttonsToUpdate.Clear();
 
             for (int i = 0; i < (int)InputButton.GamePadButtonCount; i++)
@@ -241,10 +240,9 @@ namespace Delta.InputSystem.MonoDroid
                 {
                     button = this.GetGamePadbutton(key.Key);
                     this.buttonsToUpdate.Remove(button);
-                    currentState = this.GetState(button);
                     // A second down event for a button already Pressing this frame moves it on to
                     // Down rather than restarting the press.
-                    this.UpdateButton(currentState == InputState.Pressing ? InputState.Down : InputState.Pressing, button);
+                    this.UpdateButton(InputState.Pressing, button);
                 }
             }
 
@@ -267,7 +265,7 @@ namespace Delta.InputSystem.MonoDroid
 
             foreach (var btn in this.buttonsToUpdate)
             {
-                this.UpdateButton(InputState.Up, btn);
+                this.UpdateButton(this.GetState(btn) >= InputState.Pressing ? InputState.Pressing : InputState.Up, btn);
             }
 
             base.Update();
