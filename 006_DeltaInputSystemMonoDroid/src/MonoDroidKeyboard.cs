@@ -147,7 +147,7 @@ namespace Delta.InputSystem.MonoDroid
             int slotId = (int)keyboardButton;
             InputState oldState = this.keys[slotId];
 
-            if (newState == InputState.Pressing)
+            if (newState == InputState.Pressing || newState == InputState.Down)
             {
                 if (oldState >= InputState.Pressing)
                 {
@@ -241,9 +241,8 @@ namespace Delta.InputSystem.MonoDroid
                 case Keycode.Henkan: return InputButton.SpecialConvert;
                 case Keycode.Muhenkan: return InputButton.SpecialNonConvert;
 
-                // Unlisted keys without a label are cast straight through; labelled ones are
-                // looked up by keycode name.
-                default: return data.DisplayLabel == '\0' ? (InputButton)data.Key : StringHelper.Determine<InputButton>(data.Key.ToString());
+                // Unlisted keys are looked up by keycode name.
+                default: return StringHelper.Determine<InputButton>(data.Key.ToString());
             }
         }
 
@@ -277,9 +276,9 @@ namespace Delta.InputSystem.MonoDroid
                 this.downKeys.Clear();
 
                 // Shift pressed or not - used in push print method
-                bool shiftIsPressed = false;
-                // Shift applies to every character in this frame's batch if any shift went down in
-                // it.
+                bool shiftIsPressed = this.GetState(InputButton.Shift) >= InputState.Pressing;
+                // Shift applies to every character in this frame's batch if shift is held or any
+                // shift went down in it.
                 foreach (KeyboardEventData key in keysDown)
                 {
                     if (key.Key == Keycode.ShiftLeft || key.Key == Keycode.ShiftRight)
@@ -325,7 +324,7 @@ namespace Delta.InputSystem.MonoDroid
 
             foreach (var btn in this.buttonsToUpdate)
             {
-                this.UpdateButton(InputState.Up, btn);
+                this.UpdateButton(this.GetState(btn) >= InputState.Pressing ? InputState.Down : InputState.Up, btn);
             }
 
             base.Update();
