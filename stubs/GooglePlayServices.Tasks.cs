@@ -48,6 +48,23 @@ namespace Android.Gms.Tasks
 				return result;
 			}
 		}
+
+		/// <summary>
+		/// The task is already complete, so a successful one hands its result on at once.
+		/// </summary>
+		public Task AddOnSuccessListener(IOnSuccessListener listener)
+		{
+			if (IsSuccessful)
+			{
+				listener.OnSuccess(result);
+			}
+			return this;
+		}
+	}
+
+	public interface IOnSuccessListener
+	{
+		void OnSuccess(Java.Lang.Object result);
 	}
 
 	public class RuntimeExecutionException : Java.Lang.RuntimeException

@@ -20,6 +20,27 @@ namespace Delta.Platforms.MonoDroid.PlayServices
 		/// </summary>
 		private const int AchievementRequestCode = 4063;
 		private const int LeaderboardRequestCode = 4064;
+
+		/// <summary>
+		/// Starts the screen for the intent a service task delivers once it has succeeded.
+		/// </summary>
+		private class IntentStarter : Java.Lang.Object, IOnSuccessListener
+		{
+			private readonly Activity activity;
+			private readonly int requestCode;
+
+			public IntentStarter(Activity setActivity, int setRequestCode)
+			{
+				activity = setActivity;
+				requestCode = setRequestCode;
+			}
+
+			public void OnSuccess(Java.Lang.Object result)
+			{
+				activity.StartActivityForResult((Android.Content.Intent)result, requestCode);
+			}
+		}
+
 		/// <summary>
 		/// Service identifiers for the two leaderboards, handed out by GetNativeLeaderboardId.
 		/// </summary>
@@ -104,9 +125,9 @@ namespace Delta.Platforms.MonoDroid.PlayServices
 			if (activity != null && activity.GoogleSession.IsOpened)
 			{
 				// The screen is started on the UI thread, whatever thread calls this. The intent
-				// is read from the task's Result inside that delegate.
+				// is taken from the task once it has succeeded.
 				activity.RunOnUiThread (delegate {
-						activity.StartActivityForResult((Android.Content.Intent)GamesClass.GetAchievementsClient(activity, activity.GoogleSession.Client).GetAchievementsIntent().Result, AchievementRequestCode);
+						GamesClass.GetAchievementsClient(activity, activity.GoogleSession.Client).GetAchievementsIntent().AddOnSuccessListener(new IntentStarter(activity, AchievementRequestCode));
 					}
                         );
                     }
@@ -124,7 +145,7 @@ namespace Delta.Platforms.MonoDroid.PlayServices
                     // The screen is started on the UI thread, as for the achievement screen. An
                     // unmapped key never gets this far.
                     activity.RunOnUiThread (delegate {
-                        activity.StartActivityForResult((Android.Content.Intent)Android.Gms.Games.GamesClass.GetLeaderboardsClient(activity, activity.GoogleSession.Client).GetLeaderboardIntent(nativeLeaderboardId).Result, LeaderboardRequestCode);
+                        Android.Gms.Games.GamesClass.GetLeaderboardsClient(activity, activity.GoogleSession.Client).GetLeaderboardIntent(nativeLeaderboardId).AddOnSuccessListener(new IntentStarter(activity, LeaderboardRequestCode));
                     }
                                                     );
                 }
