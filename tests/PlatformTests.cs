@@ -198,7 +198,10 @@ namespace Delta.Tests
 			Assert.False(power.WakeLocks.Last().IsHeld);
 			SystemInformation.ReStoreKeepScreenOn();
 			Assert.True(power.WakeLocks.Last().IsHeld);
+			// Turned off while paused, when the lock is already released.
+			SystemInformation.StoreKeepScreenOnAndDisable();
 			SystemInformation.SetKeepScreenOn(false);
+			Assert.False(power.WakeLocks.Last().IsHeld);
 		}
 	}
 }

@@ -245,8 +245,8 @@ namespace Delta.Platforms.MonoDroid
         private static PowerManager.WakeLock wakeLock;
 
         /// <summary>
-        /// Makes the lock lazily. Acquire and Release are not balanced here, and a Release with
-        /// nothing held can throw.
+        /// Makes the lock lazily. Acquire and Release are not balanced here; Release is skipped
+        /// when nothing is held.
         /// </summary>
         public static void SetKeepScreenOn( bool keepOn )
         {
@@ -266,7 +266,7 @@ namespace Delta.Platforms.MonoDroid
                 {
                     wakeLock.Acquire();
                 }
-                else
+                else if ( wakeLock.IsHeld )
                 {
                     wakeLock.Release();
                 }
