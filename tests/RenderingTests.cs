@@ -638,6 +638,8 @@ namespace Delta.Tests
 			WaitFor(() => BaseCamera.Current is FreeCamera);
 			var free = (FreeCamera)BaseCamera.Current;
 			Assert.True(Vector.Distance(new Vector(0, -5, 1), free.Position) < 0.5f);
+			// The free camera takes the path's view: looking 1 down for 5 ahead.
+			Assert.Equal(-MathHelper.Asin(1 / MathHelper.Sqrt(26)), free.Pitch, 2);
 			float roll = free.Roll;
 			activity.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Move, 480, 240, 0));
 			WaitFor(() => free.Roll != roll);

@@ -168,8 +168,8 @@ namespace Delta.Rendering.Cameras
 			int start = (int)indexTime;
 			int end = MathHelper.Ceiling(indexTime);
 			
-			// This is 1 minus the fraction: index 31.5 gives 0.5 and index 31.25 gives 0.75.
-			var lerpValue = 1f - (indexTime - start);
+			// This is the fraction: index 31.5 gives 0.5 and index 31.25 gives 0.25.
+			var lerpValue = indexTime - start;
 			
 			// Past the last matrix, Loop wraps both indices and otherwise the last matrix is held.
 			// IsFinished is set in both cases and is cleared only by Restart.
@@ -273,8 +273,8 @@ namespace Delta.Rendering.Cameras
 					freeCamera.Position = Position;
 					freeCamera.Target = Target;
 					freeCamera.Yaw = 0f;
-					freeCamera.Pitch = -MathHelper.Asin(-lookDirection.Z);
-					freeCamera.Roll = 90f - MathHelper.Atan(lookDirection.Y, lookDirection.X);
+					freeCamera.Pitch = -MathHelper.Asin(-LookDirection.Z);
+					freeCamera.Roll = 90f - MathHelper.Atan(LookDirection.Y, LookDirection.X);
 					freeCamera.LookDirection = new Vector(0f, 0f, 1f);
 				}
 			}
