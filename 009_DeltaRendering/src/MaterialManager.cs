@@ -909,6 +909,9 @@ namespace Delta.Rendering
 				{
 					Vector zUnit = Vector.UnitZ;
 					Vector zCross = Vector.Cross( zUnit, normal );
+					// A normal along the Z axis gives no cross product, so any perpendicular axis works.
+					if ( zCross == Vector.Zero )
+						zCross = Vector.UnitX;
 					zCross.Normalize();
 
 					// The angle is converted to radians before use, so AngleBetweenVectors returns
