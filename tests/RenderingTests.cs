@@ -724,6 +724,11 @@ namespace Delta.Tests
 			// Blending from A (1, 0, 0) to B (0, 2, 0) over a second: on the way, not there yet.
 			Assert.Contains(blended, position => position.X > 0.5f && position.X < 1 &&
 				Math.Abs(position.X + position.Y / 2 - 1) < 0.0001f);
+
+			// A table without keyframes has no bones and nothing to play.
+			var empty = new Animation(new ContentAnimationData(new Matrix[0][], new AnimationBoneData[0][]));
+			Assert.Null(empty.Update());
+			Assert.Empty(empty.CurrentBoneMatrices);
 		}
 
 		[Fact]

@@ -104,8 +104,8 @@ namespace Delta.Rendering.Models.Animations
 		{
 			this.frameData = setContentAnimationData.FrameData;
 
-			// An empty frame table is only logged here, yet frameData[0] is read further down, so
-			// construction needs at least one frame.
+			// An empty frame table is only logged here; construction then stops before frameData[0]
+			// is read.
 			if (this.frameData.GetLength(0) == 0)
 			{
 				Log.Info("There are no keyframes for animation.");
@@ -118,6 +118,13 @@ namespace Delta.Rendering.Models.Animations
             for (int i = 0; i < this.NumberOfBodyParts; i++)
 			   this.activeAnimations[i] = new ActiveAnimationData();  
 
+			if (this.frameData.Length == 0)
+			{
+				this.CurrentBoneData = new AnimationBoneData[0];
+				this.CurrentBoneMatrices = new Matrix[0];
+				this.BodyPartBoneIndices = new int[this.NumberOfBodyParts][];
+				return;
+			}
 			this.CurrentBoneMatrices = new Matrix[this.frameData[0].Length];
 			// The clone keeps frameData[0] untouched, because CurrentBoneData is overwritten in
 			// place on every Update.
@@ -135,9 +142,9 @@ namespace Delta.Rendering.Models.Animations
 				this.CurrentBoneData[i].AsMatrix(ref this.CurrentBoneMatrices[i]);
 			}
 
-			// The default clip spans the first N frames, where N is the bone count of frame 0, and
-			// loops at 30 fps.
-			this.activeAnimations[0].animation = new AnimationData(0, this.frameData[0].Length, true);
+			// The default clip spans the first N frames, where N is the number of frames in
+			// frameData, and loops at 30 fps.
+			this.activeAnimations[0].animation = new AnimationData(0, this.frameData.Length, true);
 			this.activeAnimations[0].blendingAnimation = null;
 
 		    this.activeAnimations[0].blendingTime = 0.0f;
@@ -357,10 +364,14 @@ namespace Delta.Rendering.Models.Animations
                             {
                                 numberOfFinishedBlendTargets++;
                             }
+                            else
+                            {
+                                this.activeAnimations[bodyIndex].blendingAnimation[n - numberOfFinishedBlendTargets] = this.activeAnimations[bodyIndex].blendingAnimation[n];
+                            }
                         }
 
-                        // Only reduces the count without compacting, so a finished target ahead of
-                        // an unfinished one stays counted, and the last entries drop out.
+                        // Unfinished targets were moved to the front above, so reducing the count
+                        // drops only the finished ones.
                         this.activeAnimations[bodyIndex].NumberOfBlendTargets -= numberOfFinishedBlendTargets;//reduce body parts animation for finished ones
                     }
                     else //no blending, easily set animation data for body according to bone indices
@@ -527,8 +538,10 @@ namespace Delta.Rendering.Models.Animations
 			//--> bone update and call of "FrameTriggerEvent"
 			int frameIndex = animationData.FrameIndex + animationData.StartFrame;
 			// For a clip that does not loop, on its last frame this points to EndFrame, one frame
-			// past the clip, which must still exist in frameData.
+			// past the clip, clamped to the last frame of frameData.
 			int nextFrameIndex = animationData.NextFrameIndex + animationData.StartFrame;
+			if (nextFrameIndex >= this.frameData.Length)
+				nextFrameIndex = this.frameData.Length - 1;
 			// Example: a FrameTimer of 1/60 s at 30 fps gives 0.5, halfway between the two frames.
 			float interpolationFactor = animationData.FrameTimer / animationFrameDuration;
 

@@ -31,6 +31,12 @@ namespace Delta.Rendering.Models {
 
 			activeAnimations = new ActiveAnimationData();
 
+			if ( frameData.Length == 0 ) {
+				CurrentBoneMatrices = new Matrix[0];
+				CurrentBoneData = new AnimationBoneData[0];
+				BodyPartBoneIndices = new int[0];
+				return;
+			}
 			CurrentBoneMatrices = new Matrix[frameData[ 0 ].Length];
 			// Cloned so writes to the current pose never alter the first keyframe row.
 			CurrentBoneData = (AnimationBoneData[])frameData[ 0 ].Clone ();
