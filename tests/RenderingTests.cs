@@ -774,7 +774,7 @@ namespace Delta.Tests
 			Assert.Equal(new[] { 0, 1, 2, 0 }, Enumerable.Range(0, 4).Select(_ =>
 				Array.IndexOf(clips, sequential.GetNext())));
 			Assert.Equal("Walk", clips[2].Name);
-			Assert.Equal(2, sequential.NumberOfAnimations);
+			Assert.Equal(3, sequential.NumberOfAnimations);
 
 			var normal = new AnimationGroup("Idle", clips, AnimationPlayType.Normal);
 			var picked = new HashSet<int>(Enumerable.Range(0, 200).Select(_ => Array.IndexOf(clips, normal.GetNext())));
@@ -823,7 +823,7 @@ namespace Delta.Tests
 			AnimationGroup loadedRun = loaded.AnimationGroups[1];
 			Assert.Equal(AnimationPlayType.Random, loadedRun.PlayType);
 			Assert.Equal(AnimationGroupPriorities.High, loadedRun.BasePriority);
-			Assert.Equal(1, loadedRun.NumberOfAnimations);
+			Assert.Equal(2, loadedRun.NumberOfAnimations);
 			AnimationData loadedWalk = loaded.AnimationGroups[0].GetActiveAnimation();
 			Assert.Equal(new object[] { 0, 10, true, 0.25f },
 				new object[] { loadedWalk.StartFrame, loadedWalk.EndFrame, loadedWalk.Looped, loadedWalk.BlendFactor });

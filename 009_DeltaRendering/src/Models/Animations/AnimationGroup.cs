@@ -75,8 +75,8 @@ namespace Delta.Rendering.Models.Animations
 		        {
 			        return 0;
 		        }
-		        // One less than the array length, so a single clip reports 0.
-		        return this.animations.Length - 1;
+		        // The array length, so a single clip reports 1.
+		        return this.animations.Length;
 	        }
         }
 

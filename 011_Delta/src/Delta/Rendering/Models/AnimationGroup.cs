@@ -42,10 +42,9 @@ namespace Delta.Rendering.Models
         /// </summary>
         public AnimationGroupPriorities Priority { get { if(isActive) return BasePriority; else return AnimationGroupPriorities.Deactivated; } }
         /// <summary>
-        /// This is one less than the array length, so a group holding a single animation reports
-        /// zero.
+        /// This is the array length, so a group holding a single animation reports one.
         /// </summary>
-        public int NumberOfAnimations { get { if (animations == null) { return 0;} else { return animations.Length - 1; } } }
+        public int NumberOfAnimations { get { if (animations == null) { return 0;} else { return animations.Length; } } }
 
         public int ActiveAnimationIndex { get { return currentAnimationId; } }
 
