@@ -59,9 +59,9 @@ namespace Delta.Rendering.Models.Animations
         {
             XmlNode node = info.SaveToXml(parentNode, MeshAnimationMetaInfoProperty, this);
 
-            // Attributes are written only when the mode is Read, the same mode LoadFromXml checks,
-            // so in any other mode only the bare node is produced.
-            if (info.Mode == LoadSaveMode.Read)
+            // Attributes are written only when the mode is Save, so in any other mode only the bare
+            // node is produced.
+            if (info.Mode == LoadSaveMode.Save)
             {
                 node.AddAttribute(NameProperty, AnimationMeshName);
                 node.AddAttribute(NumberOfBodyPartsProperty, NumberOfBodyParts.ToString(CultureInfo.InvariantCulture.NumberFormat));
