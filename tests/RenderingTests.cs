@@ -812,6 +812,11 @@ namespace Delta.Tests
 			set.RevertSwap();
 			Assert.Same(walk, set.Get("Walk"));
 			Assert.Equal("Run", run.Name);
+			// Swapping the pair twice puts them back; there is nothing left to revert.
+			set.Swap("Walk", "Run");
+			set.Swap("Walk", "Run");
+			set.RevertSwap();
+			Assert.Same(walk, set.Get("Walk"));
 
 			string file = Path.Combine(Path.GetTempPath(), "RenderingAnimation" + Environment.ProcessId + ".xml");
 			set.SaveToXML(file);

@@ -59,42 +59,40 @@ namespace Delta.Rendering.Models
             animationGroupMap[sourceName] = dest;
             animationGroupMap[destName] = source;
 
-            // Swapping a pair back again removes the record instead of adding a reverse entry, so
-            // swaps cancel out.
-            if (swappedAnimations.ContainsKey(destName) && swappedAnimations[destName].Equals(sourceName))
+            // Each record maps a slot to the original slot of the group now in it; a group back in
+            // its own slot has no record, so swaps cancel out.
+            string sourceOrigin = swappedAnimations.ContainsKey(sourceName) ? swappedAnimations[sourceName] : sourceName;
+            string destOrigin = swappedAnimations.ContainsKey(destName) ? swappedAnimations[destName] : destName;
+            swappedAnimations[sourceName] = destOrigin;
+            swappedAnimations[destName] = sourceOrigin;
+            if (swappedAnimations[sourceName].Equals(sourceName))
+            {
+                swappedAnimations.Remove(sourceName);
+            }
+            if (swappedAnimations.ContainsKey(destName) && swappedAnimations[destName].Equals(destName))
             {
                 swappedAnimations.Remove(destName);
-            }
-            else
-            {
-                if (!swappedAnimations.ContainsKey(sourceName))
-                {
-                    swappedAnimations.Add(sourceName, destName);
-                }
             }
         }
 
         public void RevertSwap()
         {
-            // Reverts each recorded swap; if either name is gone the method returns early and
-            // keeps the records.
-            foreach (string fromName in swappedAnimations.Keys)
+            // Moves each recorded group back to its original slot; if a name is gone the method
+            // returns early and keeps the records.
+            Dictionary<string, AnimationGroup> moved = new Dictionary<string, AnimationGroup>();
+            foreach (KeyValuePair<string, string> pair in swappedAnimations)
             {
-                AnimationGroup source = null, dest = null;
-                string temp;
-                if (!animationGroupMap.TryGetValue(fromName, out source))
+                AnimationGroup source = null;
+                if (!animationGroupMap.TryGetValue(pair.Key, out source))
                 {
                     return;
                 }
-                if (!animationGroupMap.TryGetValue(swappedAnimations[fromName], out dest))
-                {
-                    return;
-                }
-                temp = dest.Name;
-                dest.Name = source.Name;
-                source.Name = temp;
-                animationGroupMap[fromName] = dest;
-                animationGroupMap[swappedAnimations[fromName]] = source;
+                moved[pair.Value] = source;
+            }
+            foreach (KeyValuePair<string, AnimationGroup> pair in moved)
+            {
+                pair.Value.Name = pair.Key;
+                animationGroupMap[pair.Key] = pair.Value;
             }
             swappedAnimations.Clear();
         }
