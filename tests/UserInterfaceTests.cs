@@ -589,6 +589,8 @@ namespace Delta.Tests
 			Assert.InRange(scroll.ScrollValue, -0.3f, -0.14f);
 			Assert.Equal(area.Top + scroll.ScrollValue, items[0].DrawArea.Top, 2);
 			Assert.Equal(0.6f, items[5].DrawArea.Bottom - items[0].DrawArea.Top, 4);
+			// A velocity (the wheel's) keeps its direction and is limited by its size.
+			Assert.Equal(-0.01f, new ScrollPanel { Velocity = -0.01f }.Velocity);
 		}
 
 		[Fact]

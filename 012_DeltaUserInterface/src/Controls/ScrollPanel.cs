@@ -350,7 +350,7 @@ namespace Delta.UserInterface.Controls
 					// MaxVelocity] by magnitude. For example, with the defaults 0.0002 and 0.02, a
 					// value of 5 becomes 0.02 and -0.00001 becomes -0.0002. Exactly zero passes
 					// through unchanged.
-					velocity = MathHelper.Clamp(value, value > 0 ? MinVelocity : -MinVelocity, value > 0 ? MaxVelocity : -MaxVelocity);
+					velocity = MathHelper.Clamp(value, value > 0 ? MinVelocity : -MaxVelocity, value > 0 ? MaxVelocity : -MinVelocity);
 				}
 			}
 		}
