@@ -224,6 +224,8 @@ namespace Delta.UserInterface.Controls
 
                 // Overscrolling sets the inner panel's ClampedScrollValue to 0, and turning it off
                 // sets it to 1.
+                if (panel == null)
+                    return;
                 if (value)
                     panel.ClampedScrollValue = 0f;
                 else
@@ -351,7 +353,7 @@ namespace Delta.UserInterface.Controls
             negativeVelocity = 0f;
             // Sets the scroll value before removing children so the panel does not stay scrolled
             // past content that no longer exists.
-            panel.ScrollValue = 0f;
+            ScrollPosition = 0f;
             panel.RemoveAll();
         }
 
@@ -518,7 +520,7 @@ namespace Delta.UserInterface.Controls
                     dirtyFlag = true;
                 }
 
-                if (ChildMargin >= 1f)
+                if (ChildMargin >= ScrollPosition + 1f)
                 {
                     CardAnimationFinished();
                 }
@@ -714,6 +716,7 @@ namespace Delta.UserInterface.Controls
 
         public void StopCardAnimation()
         {
+            cardAnimationState = CardAnimationState.None;
             UseOverscrolling = cacheUseCardOverscrolling;
             
             ChildMargin = minChildMargin;
