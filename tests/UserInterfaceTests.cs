@@ -309,7 +309,10 @@ namespace Delta.Tests
 				VerticalAlignment = VerticalAlignmentType.Center,
 			};
 			grid.AddContent(1, 1, button);
-			Scene scene = OpenScene(stack, grid);
+			var right = new StackPanel { ChildAlignment = StackPanelChildAlignment.Right, Size = new Size(0.3f, 0.1f) };
+			var last = new Panel { Size = new Size(0.1f, 0.05f), Margin = new Margin(0.02f, 0, 0.03f, 0) };
+			right.Add(last);
+			Scene scene = OpenScene(stack, grid, right);
 
 			scene.Update();
 			scene.Update();
@@ -329,6 +332,8 @@ namespace Delta.Tests
 			AssertArea(g, grid.DrawArea);
 			AssertArea(new Rectangle(g.Left + 0.2f, g.Top + 0.1f, 0.2f, 0.1f), grid.GetChild<Panel>("GridCell2x2").DrawArea);
 			AssertArea(new Rectangle(g.Left + 0.25f, g.Top + 0.125f, 0.1f, 0.05f), button.DrawArea);
+			// Pushed against the right edge with its right margin kept clear.
+			Assert.Equal(right.DrawArea.Right - 0.03f, last.DrawArea.Right, 4);
 		}
 
 		[Fact]

@@ -334,8 +334,8 @@ namespace Delta.UserInterface.Controls
                     {
                         case StackPanelChildAlignment.Right:
                             // The children are pushed against the right edge by subtracting their
-                            // total length from it. Their own margins are not subtracted here.
-                            xOffset = drawArea.Right - totalFixedWidthChildArea - totalPanelChildrenMargin - ((horizontallyStretchedCount > 0) ? remainingHorizontalAreaForStretchingChild : 0f);
+                            // total length from it, including their own margins.
+                            xOffset = drawArea.Right - totalFixedWidthChildArea - totalFixedHorizontalMargin - totalPanelChildrenMargin - ((horizontallyStretchedCount > 0) ? remainingHorizontalAreaForStretchingChild : 0f);
                             break;
 
                         case StackPanelChildAlignment.Center:
