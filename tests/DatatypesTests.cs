@@ -23,6 +23,7 @@ namespace Delta.Tests
 			var point = new Point(5, -3.25f);
 			var size = new Size(1.5f, 2);
 			Assert.Equal(point, Point.FromString(point.ToString()));
+			Assert.Equal(point, Point.FromString(point.ToString("{", "}")));
 			Assert.Equal(size, Size.FromString(size.ToString()));
 
 			var stream = new MemoryStream();

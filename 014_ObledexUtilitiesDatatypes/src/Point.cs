@@ -353,14 +353,16 @@ namespace Delta.Utilities.Datatypes
         }
 
         /// <summary>
-        /// Only "(" and ")" are stripped before splitting on commas and spaces. "(5, 3.5)", "5 3.5"
-        /// and "5, 3.5" all parse. A non-number token throws FormatException, and a null string
-        /// throws on Replace.
+        /// Only "(", ")", "{" and "}" are stripped before splitting on commas and spaces.
+        /// "(5, 3.5)", "{5, 3.5}", "5 3.5" and "5, 3.5" all parse. A non-number token throws
+        /// FormatException, and a null string throws on Replace.
         /// </summary>
         public static Point FromString(string pointString)
         {
             pointString = pointString.Replace("(", "");
             pointString = pointString.Replace(")", "");
+            pointString = pointString.Replace("{", "");
+            pointString = pointString.Replace("}", "");
 
             string[] coords = pointString.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (coords.Length == 2)
