@@ -30,9 +30,9 @@ namespace Delta.Utilities.Helpers
 			CustomCodeDelegate customCode)
 		{
 			CachedData currentInstance;
-			// The lookup is done without the lock. A second thread that adds the same key makes
-			// Add throw, and the empty catch then leaves currentInstance null, so Get throws
-			// NullReferenceException.
+			// The lookup and the add are done under one lock, so a second thread finds the entry
+			// the first one added.
+			lock (cachedDataHelpers)
 			if (!cachedDataHelpers.TryGetValue(customCode, out currentInstance))
 				try
 				{
@@ -52,6 +52,7 @@ namespace Delta.Utilities.Helpers
 			CustomCodeDelegate customCode)
 		{
 			CachedData currentInstance;
+			lock (cachedDataHelpers)
 			if (!cachedDataHelpers.TryGetValue(customCode, out currentInstance) || currentInstance == null)
 				try
 				{
@@ -188,8 +189,9 @@ namespace Delta.Utilities.Helpers
 					Clear();
 
 				outputType outputData;
-				if (data.TryGetValue(input, out outputData))
-					return outputData;
+				lock (data)
+					if (data.TryGetValue(input, out outputData))
+						return outputData;
 
 				// The read and compute happen outside the lock, so two threads can both run
 				// customCode for one input. The later Add then counts as an update.
