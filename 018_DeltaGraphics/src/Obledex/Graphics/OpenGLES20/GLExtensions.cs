@@ -3,6 +3,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Security;
+using System.Text;
 
 #endregion
 
@@ -102,7 +103,7 @@ namespace Delta.Graphics.OpenGLES20
         [UnmanagedFunctionPointer(CallConv), SuppressUnmanagedCodeSecurity]
         public unsafe delegate void GlExtGetFramebuffersQCOM([Out] uint* framebuffers, int maxFramebuffers, [Out] int* numFramebuffers);
         [UnmanagedFunctionPointer(CallConv), SuppressUnmanagedCodeSecurity]
-        public unsafe delegate void GlExtGetProgramBinarySourceQCOM(uint program, OpenTK.Graphics.ES20.All shadertype, [Out] string source, [Out] int* length);
+        public unsafe delegate void GlExtGetProgramBinarySourceQCOM(uint program, OpenTK.Graphics.ES20.All shadertype, [Out] StringBuilder source, [Out] int* length);
         [UnmanagedFunctionPointer(CallConv), SuppressUnmanagedCodeSecurity]
         public unsafe delegate void GlExtGetProgramsQCOM([Out] uint* programs, int maxPrograms, [Out] int* numPrograms);
         [UnmanagedFunctionPointer(CallConv), SuppressUnmanagedCodeSecurity]
@@ -148,7 +149,7 @@ namespace Delta.Graphics.OpenGLES20
         [UnmanagedFunctionPointer(CallConv), SuppressUnmanagedCodeSecurity]
         public unsafe delegate void GlGetCompressedTexImageNV(NvGetTexImage target, int level, void* img);
         [UnmanagedFunctionPointer(CallConv), SuppressUnmanagedCodeSecurity]
-        public unsafe delegate void GlGetDriverControlStringQCOM(uint driverControl, int bufSize, [Out] int* length, [Out] string driverControlString);
+        public unsafe delegate void GlGetDriverControlStringQCOM(uint driverControl, int bufSize, [Out] int* length, [Out] StringBuilder driverControlString);
         [UnmanagedFunctionPointer(CallConv), SuppressUnmanagedCodeSecurity]
         public unsafe delegate void GlGetDriverControlsQCOM([Out] int* num, int size, [Out] uint* driverControls);
         [UnmanagedFunctionPointer(CallConv), SuppressUnmanagedCodeSecurity]
@@ -166,11 +167,11 @@ namespace Delta.Graphics.OpenGLES20
         [UnmanagedFunctionPointer(CallConv), SuppressUnmanagedCodeSecurity]
         public unsafe delegate void GlGetPerfMonitorCounterInfoAMD(uint group, uint counter, AmdPerformanceMonitor pname, void* data);
         [UnmanagedFunctionPointer(CallConv), SuppressUnmanagedCodeSecurity]
-        public unsafe delegate void GlGetPerfMonitorCounterStringAMD(uint group, uint counter, int bufSize, [Out] int* length, [Out] string counterString);
+        public unsafe delegate void GlGetPerfMonitorCounterStringAMD(uint group, uint counter, int bufSize, [Out] int* length, [Out] StringBuilder counterString);
         [UnmanagedFunctionPointer(CallConv), SuppressUnmanagedCodeSecurity]
         public unsafe delegate void GlGetPerfMonitorCountersAMD(uint group, [Out] int* numCounters, [Out] int* maxActiveCounters, int counterSize, [Out] uint* counters);
         [UnmanagedFunctionPointer(CallConv), SuppressUnmanagedCodeSecurity]
-        public unsafe delegate void GlGetPerfMonitorGroupStringAMD(uint group, int bufSize, [Out] int* length, [Out] string groupString);
+        public unsafe delegate void GlGetPerfMonitorGroupStringAMD(uint group, int bufSize, [Out] int* length, [Out] StringBuilder groupString);
         /// <summary>
         /// numGroups receives the total number available, while groupsSize caps how many ids are
         /// written into groups.
