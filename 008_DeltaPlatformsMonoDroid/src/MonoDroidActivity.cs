@@ -210,8 +210,8 @@ namespace Delta.Platforms.MonoDroid
 		{
 			get
 			{
-				Single v = (Single)audioManager.GetStreamVolume(Stream.Music);
-				Single m = (Single)audioManager.GetStreamMaxVolume(Stream.Music);
+				Single v = audioManager.GetStreamVolume(Stream.Music);
+				Single m = audioManager.GetStreamMaxVolume(Stream.Music);
 
 				return v / m;
 			}

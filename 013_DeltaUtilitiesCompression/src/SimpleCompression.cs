@@ -65,7 +65,7 @@ namespace Delta.Utilities.Compression
         public static byte[] DeCompress(byte[] compressedBytes)
         {
             byte[] uncompressedBytes = null;
-            int maxLength = (int)compressedBytes.Length;
+            int maxLength = compressedBytes.Length;
         
             // Input shorter than 8 bytes or without the marker throws, so an empty array is
             // rejected rather than returned empty.

@@ -209,7 +209,7 @@ namespace Delta.ContentSystem.Graphics.Images
 					skipMipLevels = Math.Min (skipMipLevels, (int)psi.numMipmaps);
 					for (int i = 0; i < (psi.numMipmaps + 1); i++) {
 						// Example: 256x256 PVRTC2 gives 32*64 blocks * 8 bytes = 16384 bytes.
-						mipLevelSize = (int)(mipLevelBlocksInWitdh * mipLevelBlocksInHeight * imageInfo.BlockSizeInByte);
+						mipLevelSize = mipLevelBlocksInWitdh * mipLevelBlocksInHeight * imageInfo.BlockSizeInByte;
 
 						if(i < skipMipLevels) {
 							mipMapOffset += mipLevelSize;

@@ -110,7 +110,7 @@ namespace Delta.Rendering.Cameras
 			var mouse = Input.Mouse;
 			if (Input.ActiveDevice == DeviceType.Touch) {
 				if (touch.GetState(0) == InputState.On) {
-					var data = touch.ActiveButtons[0] as InputSystem.Data.TouchData;
+					var data = touch.ActiveButtons[0];
 					var posDiff = data.Position - data.LastFramePosition;
 
 					if (posDiff != Point.Zero) {

@@ -95,7 +95,7 @@ namespace Delta.UserInterface.Materials
 			{
 				// Converts pixels to design units, for example 512 pixels over a design width of
 				// 1024 gives 0.5.
-				return PixelSize / (float)BaseElement.DesignWidth;
+				return PixelSize / BaseElement.DesignWidth;
 			}
 		}
 		[Browsable(true)]
@@ -138,11 +138,11 @@ namespace Delta.UserInterface.Materials
 			{
 				// Margin is kept in design units; with a design width of 1024, a stored 0.01 shows
 				// as 10.24 pixels.
-				return Margin * (float)BaseElement.DesignWidth;
+				return Margin * BaseElement.DesignWidth;
 			}
 			set
 			{
-				Margin = value / (float)BaseElement.DesignWidth;
+				Margin = value / BaseElement.DesignWidth;
 			}
 		}
 		[Browsable(false)]

@@ -307,7 +307,7 @@ namespace Delta.Rendering.Basics.Fonts
             style = setFontStyle;
             // This estimate is used until the XML data provides LineHeight; for example size 12
             // gives 15 pixels.
-            lineHeightPixels = (int)((float)setFontSize * 1.33f);
+            lineHeightPixels = (int)(setFontSize * 1.33f);
 
             CalculateLineHeight();
 
