@@ -210,9 +210,8 @@ namespace Delta.UserInterface.Controls
 			VerticalMaterial = new Material("DefaultVerticalSliderBackground");
 			DefaultMaterial = HorizontalMaterial;
 			SliderMaterial = new Material("DefaultSlider");
-			// Same as DefaultValue; this also bypasses Value, so Changed is not raised on
-			// construction.
-			sliderValue = 0.5f;
+			// This bypasses Value, so Changed is not raised on construction.
+			sliderValue = DefaultValue;
 			
 			// specific size for slider
 			Size = DefaultSliderControlSize;

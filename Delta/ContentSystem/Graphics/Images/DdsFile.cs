@@ -133,7 +133,7 @@ namespace Delta.ContentSystem.Graphics.Images
 				switch (imageInfo.CompressionType)
 				{
 				case DxtCompressionType.Dxt1:
-					imageInfo.MinimumMipmapByteSize = 8;
+					imageInfo.MinimumMipmapByteSize = Dxt1BlockSizeInByte;
 					dxtBlockSizeInByte = Dxt1BlockSizeInByte;
 					break;
 				case DxtCompressionType.Dxt3:
@@ -145,7 +145,7 @@ namespace Delta.ContentSystem.Graphics.Images
 					imageInfo.HasAlpha = true;
 					break;
 				case DxtCompressionType.Atc:
-					imageInfo.MinimumMipmapByteSize = 8;
+					imageInfo.MinimumMipmapByteSize = AtcBlockSizeInByte;
 					dxtBlockSizeInByte = AtcBlockSizeInByte;
 					break;
 				case DxtCompressionType.AtcA:

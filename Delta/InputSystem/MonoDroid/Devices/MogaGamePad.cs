@@ -74,7 +74,7 @@ namespace Delta.InputSystem.MonoDroid.Devices
 			}
 			
 			lastGamePadAxisStates = new float[NumGamepadAxis];
-			for(int i = 0; i < 6; i++)
+			for(int i = 0; i < NumGamepadAxis; i++)
 			{
 				lastGamePadAxisStates[i] = 0;
 			}
