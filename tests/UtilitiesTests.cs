@@ -18,7 +18,7 @@ using Xunit;
 namespace Delta.Tests
 {
 	/// <summary>
-	/// The utilities' jobs (issue 3): compression, ArrayHelper, Cache, XmlHelper, XmlNode and the
+	/// The utilities' jobs: compression, ArrayHelper, Cache, XmlHelper, XmlNode and the
 	/// tracker, each through the engine's own classes, then the error paths and branches they
 	/// rest on.
 	/// </summary>
