@@ -25,13 +25,10 @@ namespace Delta.Rendering.Models {
 		public Animation ( Delta.ContentSystem.Graphics.AnimationData setContentAnimationData ) {
 			frameData = setContentAnimationData.FrameData;
 
-			if ( frameData.GetLength(0) == 0 ) {
-				Log.Info ( "There are no keyframes for animation." );
-			}
-
 			activeAnimations = new ActiveAnimationData();
 
-			if ( frameData.Length == 0 ) {
+			if ( frameData.GetLength(0) == 0 ) {
+				Log.Info ( "There are no keyframes for animation." );
 				CurrentBoneMatrices = new Matrix[0];
 				CurrentBoneData = new AnimationBoneData[0];
 				BodyPartBoneIndices = new int[0];
