@@ -38,11 +38,8 @@ namespace Delta.Utilities.Helpers
 				{
 					// In this overload, inputDataName and the flush time only count when a
 					// delegate is first seen. Later calls with other values reuse the first entry.
-					lock (cachedDataHelpers)
-					{
-						currentInstance = new CachedData(customCode, timeTillNextFlush, inputDataName);
-						cachedDataHelpers.Add(customCode, currentInstance);
-					}
+					currentInstance = new CachedData(customCode, timeTillNextFlush, inputDataName);
+					cachedDataHelpers.Add(customCode, currentInstance);
 				} catch {}
 			
 			return currentInstance.Get(input);
@@ -56,11 +53,8 @@ namespace Delta.Utilities.Helpers
 			if (!cachedDataHelpers.TryGetValue(customCode, out currentInstance) || currentInstance == null)
 				try
 				{
-					lock (cachedDataHelpers)
-					{
-						currentInstance = new CachedData(customCode, new TimeSpan(hours, 0, 0), inputDataName);
-						cachedDataHelpers.Add(customCode, currentInstance);
-					}
+					currentInstance = new CachedData(customCode, new TimeSpan(hours, 0, 0), inputDataName);
+					cachedDataHelpers.Add(customCode, currentInstance);
 				} catch {}
 
 			return currentInstance.Get(input);
