@@ -59,13 +59,16 @@ namespace Android.Gms.Games
 			}
 		}
 
-		public void Increment(string id, int numSteps)
+		/// <summary>
+		/// Sets the steps to at least numSteps; fewer steps than already reached are ignored.
+		/// </summary>
+		public void SetSteps(string id, int numSteps)
 		{
 			lock (unlocked)
 			{
 				int current;
 				steps.TryGetValue(playerId + "/" + id, out current);
-				steps[playerId + "/" + id] = current + numSteps;
+				steps[playerId + "/" + id] = Math.Max(current, numSteps);
 			}
 		}
 

@@ -173,11 +173,11 @@ namespace Delta.Tests
 		{
 			AndroidHost.Start();
 
-			Java.IO.FileDescriptor descriptor = MonoDroidContentLoader.GetContentDescriptor("TestSound.WAV");
+			AssetFileDescriptor descriptor = MonoDroidContentLoader.GetContentDescriptor("TestSound.WAV");
 			string text = MonoDroidContentLoader.GetStringContent("Texts/notes.xml");
 			XmlNode list = MonoDroidContentLoader.GetXMLContent("Content.xml");
 
-			Assert.True(descriptor.Valid());
+			Assert.True(descriptor.FileDescriptor.Valid());
 			Assert.Equal(File.ReadAllText(Path.Combine(AssetManager.BaseFolder, "Texts", "notes.xml")), text);
 			Assert.Equal("testsound.wav", list.GetChild("ContentData").GetAttribute("LocalFilePath"));
 			Assert.Equal("", MonoDroidContentLoader.GetStringContent("Texts/missing.txt"));
@@ -319,6 +319,14 @@ namespace Delta.Tests
 			Assert.Equal(new Vector(9, 1, 0), batch.GetPosition(0));
 			Assert.Equal(new Vector(-1, 11, 0), batch.GetPosition(4));
 			Assert.Equal(new ushort[] { 0, 2, 1, 2, 3, 1, 4, 6, 5, 6, 7, 5 }, batch.Indices);
+			// A batch made with no room grows to hold what is added, and keeps it when it grows again.
+			var grown = new GeometryData("<Grown>", 0, VertexFormat.Position3DTextured, 0, false, false);
+			grown.AddMeshGeometry(plane, Vector.Zero);
+			grown.AddMeshGeometry(plane, new Vector(0, 10, 0));
+			grown.SetVertexData(7, new Vector(5, 5, 5), Point.One);
+			grown.AddNumberOfUsedVertices(1);
+			Assert.Equal(new[] { new Vector(-1, 11, 0), new Vector(5, 5, 5) },
+				new[] { grown.GetPosition(4), grown.GetPosition(7) });
 
 			var loaded = new GeometryData(new BinaryReader(new MemoryStream(Save(batch.Save))));
 			Assert.Equal("<Batched>", loaded.Name);

@@ -23,6 +23,7 @@ namespace Delta.Tests
 	public class InputTests : IDisposable
 	{
 		private const int PadId = 5, OtherPadId = 6, MouseId = 7, RemoteId = 8;
+		private static readonly int[] MorePadIds = { 9, 10, 11 };
 		private readonly List<string> seen = new List<string>();
 		private MonoDroidActivity activity;
 
@@ -34,7 +35,7 @@ namespace Delta.Tests
 			if (Application.IsRunning)
 				QuitGame();
 			Input.MergeGamePadInput = false;
-			foreach (int id in new[] { PadId, OtherPadId, MouseId, RemoteId })
+			foreach (int id in new[] { PadId, OtherPadId, MouseId, RemoteId }.Concat(MorePadIds))
 				InputDevice.RemoveDevice(id);
 			if (Input.GamePad != null)
 				Input.GamePad.Reload();
@@ -425,6 +426,9 @@ namespace Delta.Tests
 			Assert.Equal("0.25 0", F(Input.GamePad.GetTriggerValue(GamePadTrigger.Left)) + " " +
 				F(Input.GamePad.GetTriggerValue(GamePadTrigger.Right)));
 			Assert.Equal("none pressed", unmerged + " " + S(Input.GamePad.GetState(GamePadButton.X)));
+			// Pads past the four slots are left out.
+			AddPads(MorePadIds);
+			Assert.Equal(4, Input.GamePad.NumberOfConnectedGamepads);
 		}
 
 		[Fact]

@@ -134,6 +134,8 @@ namespace Delta.Tests
 			Assert.Equal("Pause", pause.Text);
 			// The service asks the licence server again, which refuses.
 			Assert.True(AndroidHost.RunUntil(() => status.Text == Refused));
+			activity.OnDownloadStateChanged(DownloaderState.FailedCanceled);
+			Assert.True(activity.IsFinishing);
 			activity.PerformDestroy();
 		}
 
@@ -336,6 +338,7 @@ namespace Delta.Tests
 
 				activity.OpenGoogleSession();
 				games.UnlockAchievement("Progress_Butcher");
+				games.UpdateAchievement("Player_Souls", 0.15f);
 				games.UpdateAchievement("Player_Souls", 0.257f);
 				games.UpdateLeaderboard("MostSoulsCollected", 1234);
 
@@ -442,6 +445,29 @@ namespace Delta.Tests
 			int interstitialLoads = Android.Gms.Ads.Interstitial.InterstitialAd.LoadRequestCount;
 			AdMobInterstitialHelper.Show();
 			Assert.Equal(interstitialLoads + 1, Android.Gms.Ads.Interstitial.InterstitialAd.LoadRequestCount);
+			// A loaded ad waits for Show, and is shown once.
+			var ad = new CountedInterstitialAd();
+			new AdMobInterstitialHelper.InterstitialCallback().OnAdLoaded(ad);
+			Assert.Equal(0, ad.Shown);
+			AdMobInterstitialHelper.Show();
+			AdMobInterstitialHelper.Show();
+			Assert.Equal(1, ad.Shown);
+			Assert.True(AdMobInterstitialHelper.isInterstitialAdActive);
+		}
+
+		private sealed class CountedInterstitialAd : Android.Gms.Ads.Interstitial.InterstitialAd
+		{
+			public int Shown;
+
+			public override string AdUnitId
+			{
+				get { return "counted"; }
+			}
+
+			public override void Show(Activity activity)
+			{
+				Shown++;
+			}
 		}
 
 		[Fact]

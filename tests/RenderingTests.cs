@@ -579,10 +579,12 @@ namespace Delta.Tests
 			Mesh.IsGatherMode = true;
 			Matrix moved = Matrix.CreateTranslation(new Vector(10, 0, 0));
 
-			mesh.Draw(ref moved, null, PreciseColor.Unused);
+			mesh.Draw(ref moved, null, new PreciseColor { R = 255 });
 			mesh.Draw(ref moved, (BaseMaterial)null);
 
-			Assert.Equal(new Vector(11, 2, 3), Mesh.DrawCallList.Dequeue().DrawMatrix.Translation);
+			MeshDrawCall blended = Mesh.DrawCallList.Dequeue();
+			Assert.Equal(new Vector(11, 2, 3), blended.DrawMatrix.Translation);
+			Assert.Equal(255, blended.BlendColor.R);
 			Assert.Equal(new Vector(11, 2, 3), Mesh.DrawCallList.Dequeue().DrawMatrix.Translation);
 		}
 		#endregion

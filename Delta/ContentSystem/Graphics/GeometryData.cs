@@ -156,10 +156,10 @@ namespace Delta.ContentSystem.Graphics
 		{
 			numberOfUsedVerticesInternal += numberOfNewVerticesWeWantToAdd;
 			// The capacity doubles until it fits, so adding 10 vertices to a limit of 4 gives 8
-			// and then 16. A limit of zero never grows, and this loop would not end.
+			// and then 16. A limit of zero grows to 1 first.
 			while (numberOfUsedVerticesInternal > MaxNumberOfVertices)
 			{
-				MaxNumberOfVertices += MaxNumberOfVertices;
+				MaxNumberOfVertices += Math.Max(MaxNumberOfVertices, 1);
 				stream.SetLength(MaxNumberOfVertices * VertexDataLengthInBytes);
 			}
 		}
@@ -167,11 +167,10 @@ namespace Delta.ContentSystem.Graphics
 		public void AddNumberOfUsedIndices(int numberOfNewIndicesWeWantToAdd)
 		{
 			NumberOfUsedIndices += numberOfNewIndicesWeWantToAdd;
-			// Each step doubles the index array. An empty array (Length 0) never grows, and this
-			// loop would not end.
+			// Each step doubles the index array; an empty array (Length 0) grows to 1 first.
 			while (NumberOfUsedIndices > Indices.Length)
 			{
-				ResizeIndices(Indices.Length * 2);
+				ResizeIndices(Math.Max(Indices.Length * 2, 1));
 			}
 		}
 
@@ -612,12 +611,11 @@ namespace Delta.ContentSystem.Graphics
 			int numberOfAddedVertices = otherMeshGeometrySharingMaterial.NumberOfUsedVertices;
 			var otherData = otherMeshGeometrySharingMaterial.stream.GetBuffer();
 			var dataLengthWeNeedToAdd = VertexDataLengthInBytes * otherMeshGeometrySharingMaterial.NumberOfUsedVertices;
-			// The copied block starts after the current used vertices. MemoryStream.Write grows
-			// the stream past MaxNumberOfVertices if needed, but MaxNumberOfVertices is not
-			// updated, and SetVertexData still rejects those new indices.
+			// The capacity grows to hold the added vertices first, then the copied block is
+			// written after the old used vertices.
+			AddNumberOfUsedVertices(numberOfAddedVertices);
 			stream.Seek(VertexDataLengthInBytes * oldNumberOfVertices, SeekOrigin.Begin);
 			stream.Write(otherData, 0, dataLengthWeNeedToAdd);
-			numberOfUsedVerticesInternal += numberOfAddedVertices;
 
 			// The offset is applied to the copied vertices, so the other mesh keeps its own
 			// positions and can be added again at another offset.

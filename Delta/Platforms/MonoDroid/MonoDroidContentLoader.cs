@@ -25,16 +25,16 @@ namespace Delta.Platforms.MonoDroid
 		}
 		
 		/// <summary>
-		/// Get a FileDescriptor using the context asset manager. Use for media access
+		/// Get an AssetFileDescriptor using the context asset manager. Use for media access
 		/// </summary>
 		/// <param name="contentFile">Name of file in assets folder</param>
-		/// <returns>FileDescriptor</returns>
-		public static Java.IO.FileDescriptor GetContentDescriptor(string contentFile)
+		/// <returns>AssetFileDescriptor: the package file, with the asset's start offset and length in it</returns>
+		public static AssetFileDescriptor GetContentDescriptor(string contentFile)
 		{
 			// Asset names are matched in lower case, so callers may pass any casing but the
 			// packaged asset itself must be named in lower case.
 			contentFile = contentFile.ToLower();
-			return AssetManager.OpenFd(contentFile).FileDescriptor;
+			return AssetManager.OpenFd(contentFile);
 		}
 
 		/// <summary>

@@ -266,8 +266,8 @@ namespace Delta.Rendering.Models
         /// <param name="blendColor"> </param>
         public void Draw(ref Matrix customDrawTransformation, Matrix[] finalBoneMatrices, PreciseColor blendColor)
         {
-            // blendColor is not passed on; both colors are always Unused here.
-            Draw(ref customDrawTransformation, finalBoneMatrices, PreciseColor.Unused, PreciseColor.Unused); 
+            // The emissive color is always Unused here.
+            Draw(ref customDrawTransformation, finalBoneMatrices, blendColor, PreciseColor.Unused); 
         }
 
         /// <summary>

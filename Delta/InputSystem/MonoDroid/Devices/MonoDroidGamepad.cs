@@ -53,15 +53,14 @@ namespace Delta.InputSystem.MonoDroid.Devices
 		{
 			if(gamePadDeviceIdMapping == null)
 			{
-				// Four slots with no bounds check: a fifth gamepad or dpad device makes setIndex
-				// run past the end and throws.
+				// Four slots: devices past the fourth are not mapped.
 				gamePadDeviceIdMapping = new int[4];
 				int[] deviceIds = InputDevice.GetDeviceIds();
 	
 				List<int> hardwareKeyboard = new List<int>();
 				int setIndex = 0;
 				
-				for(int i = 0; i < deviceIds.Length; i++)
+				for(int i = 0; i < deviceIds.Length && setIndex < gamePadDeviceIdMapping.Length; i++)
 				{
 					InputDevice device = InputDevice.GetDevice(deviceIds[i]);
 					
@@ -87,6 +86,8 @@ namespace Delta.InputSystem.MonoDroid.Devices
 				
 				foreach(int keyboardDeviceId in hardwareKeyboard)
 				{
+					if(setIndex == gamePadDeviceIdMapping.Length)
+						break;
 					Android.Util.Log.Info("Delta", "Adding dpad device " + keyboardDeviceId + " to gamepad " + setIndex);
 					gamePadDeviceIdMapping[setIndex++] = keyboardDeviceId;
 				}
@@ -137,7 +138,7 @@ namespace Delta.InputSystem.MonoDroid.Devices
 
 			List<int> hardwareKeyboard = new List<int>();
 			int setIndex = 0;
-			for(int i = 0; i < deviceIds.Length; i++)
+			for(int i = 0; i < deviceIds.Length && setIndex < gamePadDeviceIdMapping.Length; i++)
 			{
 				InputDevice device = InputDevice.GetDevice(deviceIds[i]);
 				
@@ -161,6 +162,8 @@ namespace Delta.InputSystem.MonoDroid.Devices
 			
 			foreach(int keyboardDeviceId in hardwareKeyboard)
 			{
+				if(setIndex == gamePadDeviceIdMapping.Length)
+					break;
 				Android.Util.Log.Info("Delta", "Adding dpad device " + keyboardDeviceId + " to gamepad " + setIndex);
 				gamePadDeviceIdMapping[setIndex++] = keyboardDeviceId;
 			}

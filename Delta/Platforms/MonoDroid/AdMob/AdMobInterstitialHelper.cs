@@ -44,11 +44,12 @@ namespace Delta.Platforms.MonoDroid.AdMob
             // Ensure that we are running this on the main thread
             MonoDroidActivity.Current.RunOnUiThread(() =>
             {
-                // Null means no ad has finished loading since the last LoadNextAd.
+                // Null means no ad has finished loading since the last LoadNextAd or Show.
                 if (interstitialAd != null)
                 {
                     isInterstitialAdActive = true;
                     interstitialAd.Show(Activity);
+                    interstitialAd = null;
                 }
                 else
                 {
@@ -97,10 +98,8 @@ namespace Delta.Platforms.MonoDroid.AdMob
         {
             public override void OnAdLoaded(InterstitialAd setInterstitialAd)
             {
-                // Stores the ad and shows it at once, so every finished load displays an ad, not
-                // only loads started by Show.
+                // Stores the ad; Show displays it.
                 interstitialAd = setInterstitialAd;
-                interstitialAd.Show(MonoDroidActivity.Current);
                 base.OnAdLoaded(setInterstitialAd);
             }
 

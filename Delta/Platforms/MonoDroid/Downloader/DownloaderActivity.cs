@@ -516,9 +516,7 @@ namespace Delta.Platforms.MonoDroid.Downloader
             if (closeApp)
             {
                 Android.Util.Log.Info("SC", "Download canceled, closing app");
-                // Disposes only the managed wrapper; Finish is never called here, so the activity
-                // stays open.
-                this.Dispose();
+                this.Finish();
             }
 
             UpdatePauseButton();

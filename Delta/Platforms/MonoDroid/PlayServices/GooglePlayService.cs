@@ -71,9 +71,9 @@ namespace Delta.Platforms.MonoDroid.PlayServices
 
 
 		/// <summary>
-		/// Progress of zero or below unlocks the achievement at once. Positive progress is sent as
-		/// an increment of progressPercent * 100 steps, truncated toward zero: 0.257 becomes 25. At
-		/// 1 or above the achievement is unlocked and then also incremented by 100 or more.
+		/// Progress of zero or below unlocks the achievement at once. Positive progress sets the
+		/// achievement's steps to progressPercent * 100, truncated toward zero: 0.257 becomes 25. At
+		/// 1 or above the achievement is unlocked and its steps are also set to 100 or more.
 		/// </summary>
 		public void UpdateAchievement (string achievementId, float progressPercent)
 		{
@@ -94,8 +94,8 @@ namespace Delta.Platforms.MonoDroid.PlayServices
 						GamesClass.GetAchievementsClient(activity, activity.ApiClient).Unlock(nativeAchievementId);
 					}
 					
-					// call the GooglePlay API and increment the achievement progress
-					GamesClass.GetAchievementsClient(activity, activity.ApiClient).Increment(nativeAchievementId, (int)(progressPercent * 100));
+					// call the GooglePlay API and set the achievement progress
+					GamesClass.GetAchievementsClient(activity, activity.ApiClient).SetSteps(nativeAchievementId, (int)(progressPercent * 100));
 				}else{
 					// call the GooglePlay API and turn on the achievement
 					GamesClass.GetAchievementsClient(activity, activity.ApiClient).Unlock(nativeAchievementId);

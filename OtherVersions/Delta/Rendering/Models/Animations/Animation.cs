@@ -447,9 +447,8 @@ namespace Delta.Rendering.Models.Animations
 				        {
 				            int index = this.BodyPartBoneIndices[(int)AnimationBodyParts.UpperBody][n];
 
-                           // Compares the position in the upper body index list, not the bone
-                           // index, with rootBoneIndex.
-                           if (n != rootBoneIndex)
+                           // The root bone itself keeps its pose.
+                           if (index != rootBoneIndex)
                             {
                                 // The correction subtracts from the pose already written this
                                 // frame, so it must run after the body part loop and before the
